@@ -1,0 +1,15 @@
+/*
+ * Projectile kinds for WeaponTemplate.ProjectileType, with None as the zero default.
+ */
+namespace ZomDataTypes
+{
+    public enum ProjectileTypeEnum
+    {
+        None,
+        Razor,
+        Vomit,
+        Rocket,
+        Laser,
+        Unicorn
+    }
+}
