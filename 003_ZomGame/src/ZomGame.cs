@@ -11,14 +11,12 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using ZomLib;
 using Core;
 using ZomLib.Audio;
-using ZomLib.Localization;
 using DebugUtil;
 
 namespace ZomGame

@@ -13,6 +13,8 @@ using Microsoft.Xna.Framework.Content;
 using ZomLib.Input;
 using Microsoft.Xna.Framework.Input;
 using ZomLib.HUD;
+using HUD;
+using ZomLib;
 using ZomLib.Screens;
 
 namespace GameStateManagement

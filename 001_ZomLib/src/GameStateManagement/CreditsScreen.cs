@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using Core;
 using ZomLib.Audio;
 using ZomLib.HUD;
+using HUD;
 using ZomLib.Screens;
 using ZomLib.Input;
 using ZomLib;

@@ -16,7 +16,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Core;
 using ZomLib.Input;
-using ZomLib.Helpers;
 using Extensions;
 #endregion
 
@@ -238,7 +237,7 @@ namespace GameStateManagement
         {
             // The singleton is read through MovementController so that the key the player bound to
             // Activate also selects.
-            MovementController mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
+            ZomLib.Input.InputManager mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
             // Any of five inputs selects; Start counts as a select here and also as a pause in
             // IsPauseGame.
             return IsNewKeyPress(Keys.Space /*key*/, controllingPlayer,
@@ -310,7 +309,7 @@ namespace GameStateManagement
             // The matching player is not needed here, so the out value is thrown away.
             PlayerIndex playerIndex;
 
-            MovementController mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
+            ZomLib.Input.InputManager mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
 
             // Only new presses count, so holding the stick or arrow moves the menu one step and
             // does not repeat.
@@ -328,7 +327,7 @@ namespace GameStateManagement
         public bool IsMenuRight(PlayerIndex? controllingPlayer, bool newPressOnly,
                                 out PlayerIndex playerIndex)
         {
-            MovementController mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
+            ZomLib.Input.InputManager mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
 
             // newPressOnly applies to the arrow key, the DPad and the stick, but the bound
             // MoveRight key is always checked as a new press. With newPressOnly false and the
@@ -347,7 +346,7 @@ namespace GameStateManagement
         public bool IsMenuLeft(PlayerIndex? controllingPlayer, bool newPressOnly,
                                 out PlayerIndex playerIndex)
         {
-            MovementController mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
+            ZomLib.Input.InputManager mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
 
             // Same rules as IsMenuRight, using the Left arrow, the bound MoveLeft key, DPadLeft
             // and the left stick pushed left.
@@ -366,7 +365,7 @@ namespace GameStateManagement
         {
             PlayerIndex playerIndex;
 
-            MovementController mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
+            ZomLib.Input.InputManager mc = Core.Singleton<ZomLib.Input.InputManager>.Instance;
 
             // Same pattern as IsMenuUp, using Down, the bound MoveDown key, DPadDown and the left
             // stick pushed down.

@@ -14,7 +14,7 @@ using Microsoft.Xna.Framework;
 using ZomLib;
 using ZomLib.HUD;
 using ZomLib.Screens;
-using HUD = ZomLib.HUD;
+using HUD;
 using GameStateManagement;
 using Core;
 using ZomLib.Audio;

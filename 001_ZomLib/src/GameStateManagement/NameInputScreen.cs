@@ -13,7 +13,7 @@ using Microsoft.Xna.Framework.Content;
 using ZomLib;
 using ZomLib.HUD;
 using ZomLib.Screens;
-using HUD = ZomLib.HUD;
+using HUD;
 using Core;
 using ZomLib.Input;
 using GameStateManagement;
@@ -24,6 +24,11 @@ using ZomDataTypes;
 
 namespace GameStateManagement
 {
+    /// <summary>
+    /// Raised with the name once the player accepts it.
+    /// </summary>
+    public delegate void InputComplete(string name);
+
     public class NameInputScreen : ZomMenuScreen
     {
         #region Fields

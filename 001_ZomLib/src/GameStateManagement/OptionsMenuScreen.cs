@@ -14,15 +14,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.GamerServices;
 using SpriteSheetRuntime;
 using Core;
 using ZomLib;
 using ZomLib.HUD;
 using ZomLib.Screens;
 using HUD;
-using HUD.Widgets;
-using ZomLib.Achievements;
 using ZomLib.Audio;
 
 namespace GameStateManagement

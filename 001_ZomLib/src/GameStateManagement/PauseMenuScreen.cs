@@ -16,7 +16,7 @@ using Microsoft.Xna.Framework.Input;
 using ZomLib;
 using ZomLib.HUD;
 using ZomLib.Screens;
-using HUD = ZomLib.HUD;
+using HUD;
 using Core;
 using ZomLib.Input;
 using GameStateManagement;

@@ -158,6 +158,14 @@ namespace HUD
         }
 
         /// <summary>
+        /// Adds an element centred, the alignment most of the HUD uses.
+        /// </summary>
+        public void AddElement(HUDElement element)
+        {
+            AddElement(element, new AlignmentConstraints { AlignmentType = Alignment.Center });
+        }
+
+        /// <summary>
         /// Clears out all of the elements from this container.
         /// </summary>
         public void ClearElements()

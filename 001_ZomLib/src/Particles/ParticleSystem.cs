@@ -167,17 +167,17 @@ namespace Particles {
 			Vector2 acceleration = Vector2.Zero;
 
 			switch(settings.AccelerationMode) {
-				case AccelerationMode.ScaledAccOnly:
+				case AccelerationMode.Scalar:
 					float accelerationScale = ParticleHelpers.RandomBetween(settings.MinAccelerationScale, settings.MaxAccelerationScale);
 					acceleration = direction * accelerationScale;
 					break;
-				case AccelerationMode.ByEndVelocity:
+				case AccelerationMode.EndVelocity:
 					// Chosen so that velocity plus acceleration times lifetime equals velocity
 					// times EndVelocity: with EndVelocity 0.5 and lifetime 2, a velocity of 10
 					// gets acceleration -2.5 and reaches 5 after 2 seconds.
 					acceleration = velocity * (settings.EndVelocity - 1.0f) / lifetime;
 					break;
-				case AccelerationMode.RandomDirection:
+				case AccelerationMode.Vector:
 					acceleration = new Vector2(
 						ParticleHelpers.RandomBetween(settings.MinAccelerationVector.X, settings.MaxAccelerationVector.X),
 						ParticleHelpers.RandomBetween(settings.MinAccelerationVector.Y, settings.MaxAccelerationVector.Y));

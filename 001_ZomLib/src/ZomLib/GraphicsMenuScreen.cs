@@ -14,12 +14,9 @@ using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using ZomLib.Screens;
 using GameStateManagement;
 using HUD;
-using ZomLib.Data;
-using ZomLib.InputGestures;
 using ZomLib.HUD;
 
 namespace ZomLib
@@ -126,7 +123,7 @@ namespace ZomLib
 		/// </summary>
 		protected void RebuildMenu()
 		{
-			ControlsMode controlsMode = SaveManager.Instance.UserSettings.ControlsMode;
+			Input.ControlsModeEnum controlsMode = SaveManager.Instance.UserSettings.ControlsMode;
 			bool isHiDef = RenderManager.Instance.IsHiDef;
 
 			zomMenuEntries.Clear();

@@ -394,15 +394,15 @@ namespace ZomLib
         /// <param name="theme">The new theme to set</param>
         public void SetWallMaterials(ZomDataTypes.ThemeEnum theme)
         {
-            // Stone is the fallback for any theme not listed, so CAVE and unlisted themes both
+            // Stone is the fallback for any theme not listed, so Dungeon and unlisted themes both
             // give stone. Only cells that have a wall object are changed, so this has an effect
             // only after LoadContent has created those objects.
             Material.MaterialEnum mat = Material.MaterialEnum.Stone;
             switch (theme)
             {
-                case ZomDataTypes.ThemeEnum.ABANDONED: mat = Material.MaterialEnum.Metal; break;
-                case ZomDataTypes.ThemeEnum.CAVE: mat = Material.MaterialEnum.Stone; break;
-                case ZomDataTypes.ThemeEnum.CASTLE: mat = Material.MaterialEnum.Wood; break;
+                case ZomDataTypes.ThemeEnum.Lab: mat = Material.MaterialEnum.Metal; break;
+                case ZomDataTypes.ThemeEnum.Dungeon: mat = Material.MaterialEnum.Stone; break;
+                case ZomDataTypes.ThemeEnum.Office: mat = Material.MaterialEnum.Wood; break;
             }
 
             for (int i = 0; i < this.numCellsX; i++)
@@ -525,16 +525,16 @@ namespace ZomLib
                     // adjoining wall or door to the left
                     bool isHorizontalDoor = true;
                     // Orientation is read from the cell at x - 1: the door counts as horizontal
-                    // (Left) unless that cell is Floor or Filled, and a door in column 0 is always
+                    // (Horizontal) unless that cell is Floor or Filled, and a door in column 0 is always
                     // horizontal. A wall or another door to the left therefore gives a horizontal
-                    // door, while open floor gives a vertical one (Down).
+                    // door, while open floor gives a vertical one (Vertical).
                     if (x > 0)
                     {
                         // Any abutting doors will be flagged too
                         isHorizontalDoor = (this.cells[x - 1, y].CellType != Cell.CellTypeEnum.Floor) && (this.cells[x - 1, y].CellType != Cell.CellTypeEnum.Filled);
                     }
                     
-                    DoorProp.OrientationEnum orientation = isHorizontalDoor ? DoorProp.OrientationEnum.Left : DoorProp.OrientationEnum.Down;
+                    DoorProp.OrientationEnum orientation = isHorizontalDoor ? DoorProp.OrientationEnum.Horizontal : DoorProp.OrientationEnum.Vertical;
                     // Door props are placed from the Center set by CreateFromString rather than
                     // from the index, so cells built another way need Center set first.
                     Vector2 position = this.cells[x, y].Center + (isHorizontalDoor ? doorOffset : Vector2.Zero);
@@ -551,7 +551,7 @@ namespace ZomLib
                         isHorizontalDoor2 = (this.cells[x - 1, y].CellType != Cell.CellTypeEnum.Floor) && (this.cells[x - 1, y].CellType != Cell.CellTypeEnum.Filled);
                     }
                     
-                    DoorProp.OrientationEnum orient2 = isHorizontalDoor2 ? DoorProp.OrientationEnum.Left : DoorProp.OrientationEnum.Down;
+                    DoorProp.OrientationEnum orient2 = isHorizontalDoor2 ? DoorProp.OrientationEnum.Horizontal : DoorProp.OrientationEnum.Vertical;
                     Vector2 position2 = this.cells[x, y].Center + (isHorizontalDoor2 ? doorOffset : Vector2.Zero);
                     this.propList.Add(new BossDoor(position2, orient2, false, cells[x, y].ExtraData));
                     break;
@@ -602,9 +602,9 @@ namespace ZomLib
                     }
 
                     // Each neighbouring wall in the four directions adds one flag, e.g. a wall
-                    // with walls to the north and east gets UpCorner | RightCorner. Off-grid
+                    // with walls to the north and east gets North | East. Off-grid
                     // neighbours come back null and count as no wall.
-                    ZomDataTypes.CornerType corners = ZomDataTypes.CornerType.NoCorners;
+                    ZomDataTypes.CornerType corners = ZomDataTypes.CornerType.None;
                     Cell adjacentNorth = this.GetAdjacentCell(i, j, Direction.North);
                     Cell adjacentWest = this.GetAdjacentCell(i, j, Direction.West);
                     Cell adjacentEast = this.GetAdjacentCell(i, j, Direction.East);
@@ -612,22 +612,22 @@ namespace ZomLib
 
                     if (adjacentNorth != null && adjacentNorth.CellType == Cell.CellTypeEnum.Wall)
                     {
-                        corners |= ZomDataTypes.CornerType.UpCorner;
+                        corners |= ZomDataTypes.CornerType.North;
                     }
 
                     if (adjacentWest != null && adjacentWest.CellType == Cell.CellTypeEnum.Wall)
                     {
-                        corners |= ZomDataTypes.CornerType.LeftCorner;
+                        corners |= ZomDataTypes.CornerType.West;
                     }
 
                     if (adjacentEast != null && adjacentEast.CellType == Cell.CellTypeEnum.Wall)
                     {
-                        corners |= ZomDataTypes.CornerType.RightCorner;
+                        corners |= ZomDataTypes.CornerType.East;
                     }
 
                     if (adjacentSouth != null && adjacentSouth.CellType == Cell.CellTypeEnum.Wall)
                     {
-                        corners |= ZomDataTypes.CornerType.DownCorner;
+                        corners |= ZomDataTypes.CornerType.South;
                     }
 
                     // The combined flags select the wall's sprite through the cell.

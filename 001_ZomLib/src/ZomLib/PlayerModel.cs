@@ -17,7 +17,6 @@ using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using Tweaker;
 using Core;
-using Core.Extensions;
 using ZomLib.Weapons;
 
 namespace ZomLib {

@@ -155,7 +155,7 @@ namespace ZomLib
 
             this.SolidToRayProjectiles = false;
 
-            // One Explosion is built per projectile and reused by every SMOKETRAIL death across
+            // One Explosion is built per projectile and reused by every Rocket death across
             // respawns.
             this.explosion = new Explosion();
             this.explosion.Initialize();
@@ -234,17 +234,17 @@ namespace ZomLib
             this.Fixture.Body.ResetDynamics();
             this.Fixture.Body.ApplyLinearImpulse(direction * data.Speed);
 
-            // RAZOR gets a fixed spin impulse. SMOKETRAIL, FAIRY and STANDARD are turned to face
+            // Razor gets a fixed spin impulse. Rocket, Unicorn and None are turned to face
             // the flight direction, e.g. a direction of (0, 1) gives a rotation of π/2. Other
             // types keep the body's existing rotation.
-            if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.RAZOR)
+            if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Razor)
             {
                 // Spin the shuriken
                 this.fixture.Body.ApplyAngularImpulse(10.0f);
             }
-            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.SMOKETRAIL ||
-                     this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.FAIRY ||
-                     this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.STANDARD)
+            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Rocket ||
+                     this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Unicorn ||
+                     this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.None)
             {
                 // Directional projectiles need to be angled to show where they're heading
                 this.fixture.Body.Rotation = (float)Math.Atan2(direction.Y, direction.X);
@@ -277,11 +277,11 @@ namespace ZomLib
 
             // The trail timers start last, once the body is enabled and moving, because each tick
             // reads the current velocity.
-            if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.SMOKETRAIL)
+            if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Rocket)
             {
                 this.CreateSmokeTrail();
             }
-            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.FAIRY)
+            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Unicorn)
             {
                 this.CreateFairyTrail();
             }
@@ -405,10 +405,10 @@ namespace ZomLib
             bool hitShield = fixtureB.UserData as ZomLib.Monsters.Shield != null;
 
             // Cause damage to anything that isn't the wall that has user data
-            if (fixtureB.UserData != null && this.ProjectileType != ZomDataTypes.ProjectileTypeEnum.SMOKETRAIL)
+            if (fixtureB.UserData != null && this.ProjectileType != ZomDataTypes.ProjectileTypeEnum.Rocket)
             {
                 // Any fixture with user data is cast to PhysicsObject and damaged, walls included.
-                // SMOKETRAIL projectiles skip direct damage and hurt only through the explosion in
+                // Rocket projectiles skip direct damage and hurt only through the explosion in
                 // Die.
                 PhysicsObject physObj = (PhysicsObject)fixtureB.UserData;
                 // The knockback direction runs from the projectile's body to the target's body and
@@ -422,7 +422,7 @@ namespace ZomLib
                 // plays its bounce cue every time.
                 if (hitWall)
                 {
-                    if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.RAZOR)
+                    if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Razor)
                     {
                         // Play bounce cue here if shuriken
                         AudioManager.Instance.PlayCue("razor_bounce", this.fixture.Body.Position);
@@ -516,28 +516,28 @@ namespace ZomLib
                 this.smokeTimer = null;
             }
 
-            // SMOKETRAIL leaves an explosion at its last position. The explosion is given the
+            // Rocket leaves an explosion at its last position. The explosion is given the
             // owner, a third of ExplosionRadius, ExplosionRadius itself, Force and Damage, so a
             // radius of 6 passes 2 and 6.
-            if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.SMOKETRAIL)
+            if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Rocket)
             {
                 // drop damage zone on the ground where we are
                 this.explosion.CreateExplosion(this.Owner, this.fixture.Body.Position, this.ExplosionRadius / 3f, this.ExplosionRadius, this.Force, this.Damage);
             }
-            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.VOMIT)
+            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Vomit)
             {
                 // Splatters and laser bursts are sized by the render diameter set in Respawn.
                 SceneManager.Instance.CurrentScene.EffectsManager.AddVomitSplatter(this.fixture.Body.Position, this.renderDimensions.X);
             }
-            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.STANDARD)
+            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.None)
             {
                 SceneManager.Instance.CurrentScene.EffectsManager.AddLaserExplosion(this.fixture.Body.Position, this.renderDimensions.X, Color.Yellow);
             }
-            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.LASER)
+            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Laser)
             {
                 SceneManager.Instance.CurrentScene.EffectsManager.AddLaserExplosion(this.fixture.Body.Position, this.renderDimensions.X, Color.Red);
             }
-            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.FAIRY)
+            else if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Unicorn)
             {
                 // Five rounds of four colours release twenty particles at the projectile's last
                 // velocity.
@@ -569,9 +569,9 @@ namespace ZomLib
         public override void DrawShadow(GameTime gameTime, SpriteBatch spriteBatch)
         {
             // Only draw a shadow for physical projectiles
-            if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.SMOKETRAIL)
+            if (this.ProjectileType == ZomDataTypes.ProjectileTypeEnum.Rocket)
             {
-                // Only SMOKETRAIL projectiles draw a shadow; every other type skips the base
+                // Only Rocket projectiles draw a shadow; every other type skips the base
                 // shadow.
                 base.DrawShadow(gameTime, spriteBatch);
             }

@@ -29,7 +29,6 @@ using Tweaker;
 using Shadows2D;
 using ZomLib.Level.Props;
 using ZomLib.Level.Scripts;
-using ZomLib.Attack;
 using ZomLib.HUD;
 using ZomLib.Screens;
 using ZomLib.Effects;
@@ -509,8 +508,8 @@ namespace ZomLib
             LoadShadowContent();
 
             // Set up hud
-            Singleton<ScreenManager>.Instance.HudManager.CurrentMode = ZomHUDManager.Mode.Gameplay;
-            Singleton<ScreenManager>.Instance.HudManager.LoadContent(sceneContentManager);
+            ScreenManager.Instance.HudManager.CurrentMode = ZomHUDManager.Mode.Gameplay;
+            ScreenManager.Instance.HudManager.LoadContent(sceneContentManager);
 
             // Resolved last, after the map and HUD exist. The script is only created here; its
             // OnLevelLoad waits for OnLevelLoadComplete.

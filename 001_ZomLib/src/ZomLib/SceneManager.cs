@@ -517,20 +517,20 @@ namespace ZomLib
 
 		protected ZomDataTypes.ThemeEnum GetRandomTheme()
 		{
-			// Splits one draw into rough thirds: below .33 gives asylum, below .67 gives lab, and
+			// Splits one draw into rough thirds: below .33 gives dungeon, below .67 gives lab, and
 			// anything else gives office.
 			double randVal = rand.NextDouble();
 
 			if (randVal < 0.33)
 			{
-				return (ZomDataTypes.ThemeEnum.ASYLUM);
+				return (ZomDataTypes.ThemeEnum.Dungeon);
 			}
 			else if (randVal < 0.67)
 			{
-				return (ZomDataTypes.ThemeEnum.LAB);
+				return (ZomDataTypes.ThemeEnum.Lab);
 			}
 
-			return (ZomDataTypes.ThemeEnum.OFFICE);
+			return (ZomDataTypes.ThemeEnum.Office);
 		}
 
 		protected string GetRandomRoomTemplate()

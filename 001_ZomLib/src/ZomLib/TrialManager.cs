@@ -6,10 +6,11 @@
 using System;
 using Core;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 
 namespace ZomLib
 {
+    public delegate void TrialModeDisabledHandler();
+
     public class TrialManager : Singleton<TrialManager>, IGameComponent, IUpdateable
     {
         public event TrialModeDisabledHandler TrialModeDisabled;

@@ -8,15 +8,12 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using ZomLib.Screens;
 using GameStateManagement;
 using HUD;
-using ZomLib.Data;
-using ZomLib.InputGestures;
 using ZomLib.HUD;
 
 namespace ZomLib

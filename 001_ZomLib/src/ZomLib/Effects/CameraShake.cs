@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Tweaker;
-using ZomLib.Utility;
 #endregion
 
     public class CameraShake

@@ -151,7 +151,7 @@ namespace ZomLib.Effects
             explosionSystem.AddParticles(position, baseVelocity, scaleModifier, Color.White);                
         }
 
-        public void AddChampionParticles(Vector2 position, Vector2 direction, Color tint, int quantity)
+        public void AddChampionParticles(Vector2 position, Vector2 direction, Color tint, float quantity)
         {
             // Makes one AddParticles call per unit of quantity, so zero or a negative quantity
             // adds nothing.

@@ -9,7 +9,6 @@ using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SpriteSheet;
 
 namespace ZomLib.Effects
 {

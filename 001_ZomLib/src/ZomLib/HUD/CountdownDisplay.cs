@@ -12,7 +12,6 @@ using HUD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SpriteSheet;
 using ZomDataTypes;
 using ZomLib.Level;
 using ZomLib.Weapons;

@@ -189,17 +189,17 @@ namespace ZomLib.HUD
             // Effects whose totals cancel out are left out. For example, damage affixes of +10 and
             // -10 sum to 0, so no damage line appears. Lines always come in the order damage, clip
             // size, reload, speed, fire rate.
-            int damage = CombineEffects(item, ItemAffixTypeEnum.Damage);
-            int clipsize = CombineEffects(item, ItemAffixTypeEnum.ClipSize);
-            int reload = CombineEffects(item, ItemAffixTypeEnum.ReloadSpeed);
-            int fireRate = CombineEffects(item, ItemAffixTypeEnum.FireRate);
-            int speed = CombineEffects(item, ItemAffixTypeEnum.Speed);
+            int damage = CombineEffects(item, ItemAffixTypeEnum.DamagePercent);
+            int clipsize = CombineEffects(item, ItemAffixTypeEnum.ClipSizePercent);
+            int reload = CombineEffects(item, ItemAffixTypeEnum.ReloadPercent);
+            int fireRate = CombineEffects(item, ItemAffixTypeEnum.FireRatePercent);
+            int speed = CombineEffects(item, ItemAffixTypeEnum.RunWalkPercent);
 
-            if (damage != 0) { s+= CreateSingleEffectString(ItemAffixTypeEnum.Damage, damage) + "\n"; }
-            if (clipsize != 0) { s+= CreateSingleEffectString(ItemAffixTypeEnum.ClipSize, clipsize) + "\n"; }
-            if (reload != 0) { s+= CreateSingleEffectString(ItemAffixTypeEnum.ReloadSpeed, reload) + "\n"; }
-            if (speed != 0) { s += CreateSingleEffectString(ItemAffixTypeEnum.Speed, speed) + "\n"; }
-            if (fireRate != 0) { s+= CreateSingleEffectString(ItemAffixTypeEnum.FireRate, fireRate) + "\n"; }
+            if (damage != 0) { s+= CreateSingleEffectString(ItemAffixTypeEnum.DamagePercent, damage) + "\n"; }
+            if (clipsize != 0) { s+= CreateSingleEffectString(ItemAffixTypeEnum.ClipSizePercent, clipsize) + "\n"; }
+            if (reload != 0) { s+= CreateSingleEffectString(ItemAffixTypeEnum.ReloadPercent, reload) + "\n"; }
+            if (speed != 0) { s += CreateSingleEffectString(ItemAffixTypeEnum.RunWalkPercent, speed) + "\n"; }
+            if (fireRate != 0) { s+= CreateSingleEffectString(ItemAffixTypeEnum.FireRatePercent, fireRate) + "\n"; }
 
             // Trim removes the newline after the last line.
             return s.Trim();
@@ -232,24 +232,24 @@ namespace ZomLib.HUD
 
             switch (affixType)
             {
-                case ItemAffixTypeEnum.Damage:
+                case ItemAffixTypeEnum.DamagePercent:
                     // The sign chooses the wording and the magnitude is printed, so -20 reads
                     // "Damage decreased by 20%".
                     s = "Damage " + (val > 0 ? "increased by " : "decreased by ") + Math.Abs(val) + "%";
                     break;
-                case ItemAffixTypeEnum.ClipSize:
+                case ItemAffixTypeEnum.ClipSizePercent:
                     s = "Clip size " + (val > 0 ? "increased by " : "decreased by ") + Math.Abs(val) + "%";
                     break;
-                case ItemAffixTypeEnum.ReloadSpeed:
+                case ItemAffixTypeEnum.ReloadPercent:
                     s = "Reload speed " + (val > 0 ? "increased by " : "decreased by ") + Math.Abs(val) + "%";
                     break;
-                case ItemAffixTypeEnum.FireRate:
+                case ItemAffixTypeEnum.FireRatePercent:
                     s = "Fire Rate " + (val > 0 ? "increased by " : "decreased by ") + Math.Abs(val) + "%";
                     break;
                 case ItemAffixTypeEnum.Piercing:
                     s = "Piercing Shot";
                     break;
-                case ItemAffixTypeEnum.Speed:
+                case ItemAffixTypeEnum.RunWalkPercent:
                     s = "Player movement speed " + (val > 0 ? " increased by " : " decreased by ") + Math.Abs(val) + "%";
                     break;
             }

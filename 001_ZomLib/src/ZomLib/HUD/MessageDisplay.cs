@@ -14,7 +14,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using HUD;
-using HUD.Widgets;
 using Core;
 using GameStateManagement;
 namespace ZomLib.HUD

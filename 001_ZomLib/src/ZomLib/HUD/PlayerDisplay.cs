@@ -9,7 +9,6 @@
  */
 using System;
 using System.Linq;
-using System.Windows.Forms;
 using GameStateManagement;
 using HUD;
 using Microsoft.Xna.Framework;

@@ -16,11 +16,8 @@ using GameStateManagement;
 using Microsoft.Xna.Framework.Content;
 using ZomLib.Stats;
 using ZomLib.Weapons;
-using ZomLib.Modifications;
-using ZomLib.Functions;
 using HUD;
 using ZomDataTypes;
-using TextHelper;
 using Core;
 
 namespace ZomLib.HUD
@@ -424,13 +421,13 @@ namespace ZomLib.HUD
             // color. Zero restores the normal label and field colors.
             if (stats.UnspentPoints > 0)
             {
-                pointsField.LabelText.BackgroundColor = Core.ColorUtil.SelectedFieldColor;
-                pointsField.FieldText.Tint = Core.ColorUtil.SelectedFieldColor;
+                pointsField.LabelText.BackgroundColor = ColorUtil.SelectedFieldColor;
+                pointsField.FieldText.Tint = ColorUtil.SelectedFieldColor;
             }
             else
             {
-                pointsField.LabelText.BackgroundColor = Core.ColorUtil.LabelBackgroundColor;
-                pointsField.FieldText.Tint = Core.ColorUtil.FieldTextColor;
+                pointsField.LabelText.BackgroundColor = ColorUtil.LabelBackgroundColor;
+                pointsField.FieldText.Tint = ColorUtil.FieldTextColor;
             }
         }
 

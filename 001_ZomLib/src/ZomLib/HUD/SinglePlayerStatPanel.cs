@@ -4,7 +4,6 @@
  * the third a 285-wide container that gets no elements here. Every column takes the panel's full
  * height, and the button, text field and both sides are exposed through read-only properties.
  */
-using ZomLib.Core;
 using ZomLib.Input;
 using ZomLib.Stats;
 using HUD;

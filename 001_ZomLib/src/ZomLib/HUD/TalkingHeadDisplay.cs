@@ -41,6 +41,14 @@ namespace ZomLib.HUD
 
         }
 
+        /// <summary>
+        /// Plays a message with no completion callback.
+        /// </summary>
+        public void PlayMessage(string text)
+        {
+            PlayMessage(text, null);
+        }
+
         public void PlayMessage(string text, Action<TalkingHeadPanel> completeAction)
         {
             this.Enabled = true;

@@ -510,9 +510,9 @@ namespace ZomLib.HUD
                     VerticalPad = VERTICAL_PAD
                 });
 
-                // A GunWeapon whose WeaponType is not Ranged still shows spread, clip size and
+                // A GunWeapon whose WeaponType is not Primary still shows spread, clip size and
                 // reload, but not ammo consumption.
-                if (currentWeapon.WeaponType == CarryTypeEnum.Ranged)
+                if (currentWeapon.WeaponType == CarryTypeEnum.Primary)
                 {
                     AddElement(ammoConsumptionField, new AlignmentConstraints
                 {

@@ -10,19 +10,14 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using SpriteSheetRuntime;
 using GameStateManagement;
 using HUD;
 using ZomLib.Level;
-using ZomLib.Level.Scenes;
 using ZomLib.Level.Scripts;
 using ZomLib.Stats;
 using ZomLib.Level.Props;
-using ZomLib.Level.Actors.Player_Namespace;
-using ZomLib.Numerics;
-using ZomLib.Utilities;
 
 namespace ZomLib.HUD
 {

@@ -4,16 +4,12 @@
  * maximum, and Consume adds a fixed amount and plays the pickup cue.
  */
 using ZomLib.Stats;
-using ZomLib.Resources;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework;
 using ZomLib.Level;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
-using ZomLib.Core;
 using FarseerPhysics;
-using ZomLib.Collision;
-using ZomLib.Game;
 using ZomLib.Audio;
 
 namespace ZomLib.Items {

@@ -20,7 +20,7 @@ namespace ZomLib.Items
                 {
                     // Percents add rather than compound, so effects of +10 and +15 give 1 + 0.10 +
                     // 0.15 = 1.25.
-                    if (effect.AffixType == ItemAffixTypeEnum.Damage)
+                    if (effect.AffixType == ItemAffixTypeEnum.DamagePercent)
                         ret += effect.Val / 100f;
                 }
             }
@@ -39,7 +39,7 @@ namespace ZomLib.Items
             {
                 foreach (var effect in affix.Effects)
                 {
-                    if (effect.AffixType == ItemAffixTypeEnum.ClipSize)
+                    if (effect.AffixType == ItemAffixTypeEnum.ClipSizePercent)
                         ret += effect.Val / 100f;
                 }
             }
@@ -57,7 +57,7 @@ namespace ZomLib.Items
                 {
                     // Reload rate subtracts, so a value of 20 gives 0.8; a total above 100 would
                     // go negative and is clamped to 0 on return.
-                    if (effect.AffixType == ItemAffixTypeEnum.ReloadRate)
+                    if (effect.AffixType == ItemAffixTypeEnum.ReloadPercent)
                         ret -= effect.Val / 100f;
                 }
             }
@@ -77,7 +77,7 @@ namespace ZomLib.Items
             {
                 foreach (var effect in affix.Effects)
                 {
-                    if (effect.AffixType == ItemAffixTypeEnum.MovementSpeed)
+                    if (effect.AffixType == ItemAffixTypeEnum.RunWalkPercent)
                         ret += effect.Val / 100f;
                 }
             }
@@ -94,7 +94,7 @@ namespace ZomLib.Items
                 foreach (var effect in affix.Effects)
                 {
                     // Like reload rate, fire-rate values subtract from 1, so +30 yields 0.7.
-                    if (effect.AffixType == ItemAffixTypeEnum.FireRate)
+                    if (effect.AffixType == ItemAffixTypeEnum.FireRatePercent)
                         ret -= effect.Val / 100f;
                 }
             }

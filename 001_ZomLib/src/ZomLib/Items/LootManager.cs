@@ -125,7 +125,7 @@ namespace ZomLib.Items
             // Unknown names throw rather than return null.
             if (monsterWeapons.ContainsKey(name))
             {
-                return Weapon.CreateInstance(monsterWeapons[name], rand);
+                return (Weapon)Weapon.CreateInstance(monsterWeapons[name], rand);
             }
             else
             {
@@ -137,7 +137,7 @@ namespace ZomLib.Items
         {
             if (playerItems.ContainsKey(name))
             {
-                return Weapon.CreateInstance(playerItems[name], rand);
+                return (Weapon)Weapon.CreateInstance(playerItems[name], rand);
             }
             else
             {

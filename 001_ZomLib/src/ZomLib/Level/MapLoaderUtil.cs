@@ -24,7 +24,7 @@ namespace ZomLib.Level
             // LoadMapFromTemplate
             int length = 0;
             int count = 0;
-            using (StreamReader reader = new StreamReader(@"Content\data\map\" + levelDistribution.RoomTemplateFileName))
+            using (StreamReader reader = new StreamReader(Path.Combine(AppContext.BaseDirectory, "Content", "data", "map", levelDistribution.RoomTemplateFileName)))
             {
                 string line;
                 while ((line = reader.ReadLine()) != null)
@@ -59,7 +59,7 @@ namespace ZomLib.Level
             string generatedString = string.Empty;
 
             IMapGenerator generator = new BasicMapGenerator();
-            generator.LoadTemplate(@"Content\data\map\" + levelDistribution.RoomTemplateFileName);
+            generator.LoadTemplate(Path.Combine(AppContext.BaseDirectory, "Content", "data", "map", levelDistribution.RoomTemplateFileName));
 
             bool success = false;
             // Attempt seeds come from a Random seeded with the given seed, so the same seed always

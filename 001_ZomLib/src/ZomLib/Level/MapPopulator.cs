@@ -12,7 +12,6 @@ using System.Linq;
 using Core;
 using ZomDataTypes;
 using ZomLib.Level.Props;
-using ZomLib.Characters;
 using Microsoft.Xna.Framework.Content;
 
 namespace ZomLib.Level

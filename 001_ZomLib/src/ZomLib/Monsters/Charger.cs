@@ -15,10 +15,8 @@ using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SpriteSheet;
 using ZomDataTypes;
 using ZomLib.Level;
-using ZomLib.Social;
 using ZomLib.Weapons;
 
 namespace ZomLib.Monsters
@@ -88,7 +86,7 @@ namespace ZomLib.Monsters
 			MoveTowardsTarget();
 
 			bool hitTarget = CheckRange();
-			if (hitTarget && Weapon.WeaponState == WeaponStateEnum.readyToFire)
+			if (hitTarget && Weapon.WeaponState == WeaponState.Ready)
 			{
 				Attack();
 			}

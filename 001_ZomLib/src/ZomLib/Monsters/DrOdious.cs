@@ -9,9 +9,7 @@
 namespace ZomLib.Monsters
 {
     using System.Collections.Generic;
-    using Collision;
     using Core;
-    using DataTypes;
     using FarseerPhysics.Dynamics;
     using HUD;
     using Microsoft.Xna.Framework;

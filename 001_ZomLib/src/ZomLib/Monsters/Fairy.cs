@@ -21,8 +21,6 @@ using Tweaker;
 using FarseerPhysics.Collision.Shapes;
 using ZomLib;
 using FarseerPhysics.Collision;
-using ZomLib.Characters;
-using DataTypes;
 
 namespace ZomLib.Monsters
 {
@@ -67,7 +65,7 @@ namespace ZomLib.Monsters
         public override void Update(GameTime gameTime)
         {
             //unacquire target because it's dead
-            if (Target != null && !Target.IsAlive)
+            if (Target != null && !((Monster)Target).IsAlive)
             {
                 Target = null;
             }

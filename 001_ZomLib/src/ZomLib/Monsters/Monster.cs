@@ -329,7 +329,7 @@ namespace ZomLib.Monsters {
                         attributes.Add(new ImmuneToProjectileAttribute(this));
                     }
                     break;
-                case MonsterAttributeType.ExplosiveDeath:
+                case MonsterAttributeType.Explosive:
                     if (this is Turret && attributes.Count > 0) {
                         attributes.Add(new ExtraHealthAttribute(this));
                         break;
@@ -342,7 +342,7 @@ namespace ZomLib.Monsters {
                     attribute.MaxForce = MathHelper.Clamp(MaxHealth, 100, 3000);
                     attributes.Add(attribute);
                     break;
-                case MonsterAttributeType.NoAttribute:
+                case MonsterAttributeType.None:
                     break;
                 default:
                     throw new Exception("Unknown attribute type!");

@@ -62,11 +62,11 @@ namespace ZomLib.Monsters
             monsterTemplates = content.Load<List<MonsterTemplate>>(@"data\table\monsters");
 
             availableAttributes = new List<MonsterAttributeType>();
-            availableAttributes.Add(MonsterAttributeType.AttackFast);
-            availableAttributes.Add(MonsterAttributeType.CrystalBlade);
+            availableAttributes.Add(MonsterAttributeType.ExtraFast);
+            availableAttributes.Add(MonsterAttributeType.Explosive);
             availableAttributes.Add(MonsterAttributeType.ExtraStrong);
-            availableAttributes.Add(MonsterAttributeType.ImmuneProjectile);
-            availableAttributes.Add(MonsterAttributeType.CannotDie);
+            availableAttributes.Add(MonsterAttributeType.ImmuneToProjectile);
+            availableAttributes.Add(MonsterAttributeType.ExtraHealth);
 
             monsters = new List<Monster>();
             monstersInUpdateRange = new List<Monster>();

@@ -17,7 +17,7 @@ namespace ZomLib.Monsters
         /// <summary>
         /// Maps one attribute to a colour by switch. Any attribute without a case, and any value
         /// added to the enum later, falls through and stays white, so the result is never
-        /// undefined. Lightning and Fast both return yellow.
+        /// undefined. Explosive and ExtraFast both return yellow.
         /// </summary>
         public static Color GetTintFromAttributeType(MonsterAttributeType monsterAttribute)
         {
@@ -25,19 +25,19 @@ namespace ZomLib.Monsters
 
             switch (monsterAttribute)
             {
-                case MonsterAttributeType.Lightning:
+                case MonsterAttributeType.Explosive:
                     color = Color.Yellow;
                     break;
-                case MonsterAttributeType.Poison:
+                case MonsterAttributeType.ExtraStrong:
                     color = Color.LightGreen;
                     break;
-                case MonsterAttributeType.Stoneskin:
+                case MonsterAttributeType.ImmuneToProjectile:
                     color = Color.DarkGray;
                     break;
-                case MonsterAttributeType.Fast:
+                case MonsterAttributeType.ExtraFast:
                     color = Color.Yellow;
                     break;
-                case MonsterAttributeType.Undead:
+                case MonsterAttributeType.ExtraHealth:
                     color = Color.OrangeRed;
                     break;
             }

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ZomDataTypes;
-using ZomLib.Scenes;
 using GameStateManagement;
 
 namespace ZomLib.Monsters

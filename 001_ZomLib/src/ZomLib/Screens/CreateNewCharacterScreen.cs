@@ -19,7 +19,6 @@ using FarseerPhysics.Dynamics;
 using System.Text.RegularExpressions;
 using System;
 using System.Linq;
-using ZomLib.Baddies;
 
 namespace ZomLib.Screens
 {

@@ -19,7 +19,6 @@ using HUD;
 using ZomLib.HUD;
 using Core;
 using ZomLib.Weapons;
-using Core.Animations;
 
 namespace ZomLib.Screens
 {

@@ -10,12 +10,8 @@ using System.Linq;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ZomDataTypes.Enums;
-using ZomDataTypes.Game;
-using ZomDataTypes.Geometric;
 using ZomLib.Audio;
 using ZomLib.HUD;
-using ZomLib.Geometric;
 
 namespace ZomLib.Screens
 {

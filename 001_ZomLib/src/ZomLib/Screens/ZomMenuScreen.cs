@@ -196,6 +196,14 @@ namespace ZomLib.Screens
         }
 
         /// <summary>
+        /// A single input goes in the left slot, the one a mouse click on an entry fires.
+        /// </summary>
+        public void EnableInput(MenuInput input)
+        {
+            EnableInput(input, null, null);
+        }
+
+        /// <summary>
         /// Disables visibility and Input for the menu inputPanel
         /// </summary>
         protected void DisableInput()

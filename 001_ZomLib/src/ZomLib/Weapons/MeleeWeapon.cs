@@ -57,7 +57,7 @@ namespace ZomLib.Weapons
         protected float rotation;
 
         public MeleeWeapon()
-            : base(CarryTypeEnum.Secondary)
+            : base(CarryTypeEnum.Melee)
         {
             this.weaponState = WeaponState.CanFire;
         }

@@ -8,7 +8,6 @@ namespace ZomLib.Weapons
 {
     using System;
     using Core;
-    using DataTypes;
     using Microsoft.Xna.Framework;
     using ZomDataTypes;
 

@@ -7,7 +7,6 @@ namespace ZomLib.Weapons
 {
     using System;
     using Core;
-    using DataTypes;
     using Microsoft.Xna.Framework;
     using ZomDataTypes;
 

@@ -8,16 +8,12 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Xml.Serialization;
 
 using Core;
-using Core.Animations;
 #if WINDOWS
 using EasyStorage;
 #endif
-using ZomLib.Characters;
-using ZomLib.Factories;
 using ZomLib.HUD;
 using ZomLib.Items;
 using FarseerPhysics.Dynamics;
-using ZomLib.Util;
 using ZomDataTypes;
 
 namespace ZomLib.Weapons

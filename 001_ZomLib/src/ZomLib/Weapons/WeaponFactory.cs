@@ -12,7 +12,7 @@ namespace ZomLib.Weapons
     {
         public static Weapon CreateDefaultPistol()
         {
-            GunWeapon weapon = new GunWeapon(CarryTypeEnum.Magazine)
+            GunWeapon weapon = new GunWeapon(CarryTypeEnum.Secondary)
                 {
                     BaseDamageLowerBound = 8,
                     BaseDamageUpperBound = 12,
@@ -32,10 +32,10 @@ namespace ZomLib.Weapons
 
         public static Weapon CreateDefaultSMG()
         {
-            // This uses the FeedMagazine carry type, where the pistol uses Magazine. Its Spread is
+            // This uses the Primary carry type, where the pistol uses Secondary. Its Spread is
             // exactly twice the pistol's and its fire-rate value is 0.2 against the pistol's 0.5,
             // with a clip of 30 instead of 12.
-            GunWeapon weapon = new GunWeapon(CarryTypeEnum.FeedMagazine);
+            GunWeapon weapon = new GunWeapon(CarryTypeEnum.Primary);
             weapon.BaseDamageLowerBound = 3;
             weapon.BaseDamageUpperBound = 5;
             weapon.Force = 10;

@@ -9,7 +9,6 @@ using ZomLib.Level.Props;
 using FarseerPhysics.Factories;
 using FarseerPhysics;
 using Microsoft.Xna.Framework.Graphics;
-using ZomLib.Particles;
 
 namespace ZomLib.Level.Props {
     public class Barrel : DestructibleProp {

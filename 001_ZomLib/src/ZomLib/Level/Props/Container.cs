@@ -9,9 +9,7 @@
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
-using ZomLib.Core;
-using ZomLib.Loot;
-using ZomDataTypes.Eventing;
+using Core;
 using FarseerPhysics;
 using Microsoft.Xna.Framework.Graphics;
 using ZomLib.Stats;

@@ -10,7 +10,6 @@ using FarseerPhysics.Dynamics;
 using FarseerPhysics.Collision;
 using Core;
 using ZomLib.Audio;
-using ZomLib.Rendering;
 using ZomLib;
 using FarseerPhysics.Factories;
 using ZomLib.Weapons;

@@ -11,8 +11,6 @@ using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ZomLib.Weapons;
-using ZomLib.Collision;
-using ZomLib.ZomDebug;
 using ZomLib.Audio;
 using System;
 using FarseerPhysics.Factories;

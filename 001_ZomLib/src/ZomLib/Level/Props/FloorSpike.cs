@@ -12,11 +12,8 @@ using Microsoft.Xna.Framework.Graphics;
 using FarseerPhysics.Collision;
 using FarseerPhysics.Common;
 using FarseerPhysics.Dynamics;
-using FarseerPhysics.Common.Decomposition;
-using FarseerPhysics.DebugView;
 using FarseerPhysics.Factories;
 using Core;
-using Core.Graphics;
 
 using ZomLib.Input;
 using ZomLib.Audio;

@@ -11,14 +11,11 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
 using GameStateManagement;
 using Microsoft.Xna.Framework.Graphics;
-using ZomLib.Level.Scripts.Third;
 using ZomLib.HUD;
 using ZomLib.Level.Props;
 using Core;
 using ZomLib.Effects;
 using ZomLib.Level.Scripts.EndGame;
-using ZomLib.Map;
-using ZomLib.Sorting;
 
 namespace ZomLib.Level.Scripts
 {

@@ -7,10 +7,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
 using GameStateManagement;
 using Microsoft.Xna.Framework.Graphics;
-using ZomLib.Level.Scripts.Third;
 using ZomLib.HUD;
-using ZomLib.Characters;
-using ZomLib.Sorting;
 using ZomLib.Weapons;
 using Core;
 

@@ -10,7 +10,6 @@ using ZomLib.Level.Scripts.Tutorial;
 using ZomLib.Level.Props;
 using ZomLib.Stats;
 using ZomLib.HUD;
-using Farseer.Xna.Framework;
 
 namespace ZomLib.Level.Scripts
 {

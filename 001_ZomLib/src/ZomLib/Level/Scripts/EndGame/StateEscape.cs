@@ -16,7 +16,6 @@ using ZomLib.Audio;
 using ZomLib.Effects;
 using ZomLib.HUD;
 using ZomLib.Level.Props;
-using ZomLib.Rendering;
 using ZomLib.Screens;
 using Tweaker;
 

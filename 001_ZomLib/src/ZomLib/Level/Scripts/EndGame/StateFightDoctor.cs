@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework;
 
 using ZomLib.HUD;
 using ZomLib.Monsters;
-using Core.Graphics;
 using GameStateManagement;
 using Core;
 using ZomLib;

@@ -15,12 +15,10 @@ using Microsoft.Xna.Framework.Input;
 
 using GameStateManagement;
 using ZomLib.HUD;
-using Core.Graphics;
 using ZomLib;
 using Core;
 using ZomLib.Input;
 using ZomLib.Monsters;
-using Core.Futile;
 using ZomLib.Audio;
 using ZomLib.Screens;
 

@@ -101,9 +101,9 @@ namespace ZomLib.Level.Scripts.Tutorial
         protected Monster SpawnMonster(Vector2 position)
         {
             Monster monster = script.Scene.MonsterManager.SpawnBasicMonsterByName("Undead Corpse", position);
-            // Each monster is made invincible, has its loot treasure class cleared and deals half
-            // its weapon's normal damage.
-            monster.AddAttribute(ZomDataTypes.MonsterAttributeType.Invincible);
+            // Each monster is made immune to projectiles (only the bat hurts it), has its loot
+            // treasure class cleared and deals half its weapon's normal damage.
+            monster.AddAttribute(ZomDataTypes.MonsterAttributeType.ImmuneToProjectile);
             monster.LoadContent(script.Content);
             monster.TreasureClass = string.Empty;
             // Halving truncates toward zero, so bounds of 5 and 9 become 2 and 4.

@@ -11,7 +11,6 @@ using GameStateManagement;
 using Core;
 using ZomLib.Screens;
 using ZomLib.HUD;
-using ZomLib.Scenes;
 using ZomLib.Items;
 
 namespace ZomLib.Level.Scripts.Tutorial

@@ -8,6 +8,7 @@
  */
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using GameStateManagement;
 using ZomLib.HUD;
 using ZomLib.Input;
 using ZomLib.Monsters;

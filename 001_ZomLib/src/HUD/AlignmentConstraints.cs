@@ -1,0 +1,16 @@
+/*
+ * The constraints an element is added with: its anchor, margins as a fraction of the client size,
+ * pads in pixels, and whether it may leave the safe area.
+ */
+namespace HUD
+{
+    public class AlignmentConstraints
+    {
+        public Alignment AlignmentType;
+        public bool AllowOutsideSafeArea;
+        public float HorizontalMargin;
+        public float VerticalMargin;
+        public float HorizontalPad;
+        public float VerticalPad;
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * Which device the player controls the game with.
+ */
+namespace ZomLib.Input
+{
+    public enum ControlsModeEnum
+    {
+        Keyboard,
+        Gamepad,
+    }
+}
