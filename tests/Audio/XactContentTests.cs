@@ -1,0 +1,110 @@
+/*
+ * The generated XACT placeholders (003_ZomGame/Content/audio, written by make_xact.py) load in
+ * MonoGame, hold every cue name the ZomLib code plays as a string literal, and play the way
+ * AudioManager uses them: sound effects once, music looping in category "Music". Needs an audio
+ * device; CI runs with ALSOFT_DRIVERS=null (OpenAL's null output).
+ */
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Xunit;
+
+namespace ZomTests.Audio
+{
+    public class XactContentTests : IDisposable
+    {
+        private static readonly string Root = FindRoot();
+        private static readonly string AudioDir = Path.Combine(Root, "003_ZomGame", "Content", "audio");
+
+        // The XACT constructors open files through TitleContainer, which wants a path relative to
+        // the test's output folder, so the three files are copied next to it.
+        private readonly string copyDir = "xact_" + Guid.NewGuid().ToString("N");
+        private readonly AudioEngine engine;
+        private readonly SoundBank soundBank;
+        private readonly WaveBank waveBank;
+
+        public XactContentTests()
+        {
+            var dest = Path.Combine(AppContext.BaseDirectory, copyDir);
+            Directory.CreateDirectory(dest);
+            foreach (var f in new[] { "zomAudio.xgs", "sb.xsb", "wb.xwb" })
+                File.Copy(Path.Combine(AudioDir, f), Path.Combine(dest, f));
+            engine = new AudioEngine(copyDir + "\\zomAudio.xgs");
+            soundBank = new SoundBank(engine, copyDir + "\\sb.xsb");
+            waveBank = new WaveBank(engine, copyDir + "\\wb.xwb");
+        }
+
+        public void Dispose()
+        {
+            waveBank.Dispose();
+            soundBank.Dispose();
+            engine.Dispose();
+            Directory.Delete(Path.Combine(AppContext.BaseDirectory, copyDir), true);
+        }
+
+        private static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "003_ZomGame")))
+                dir = dir.Parent;
+            return dir?.FullName ?? throw new DirectoryNotFoundException("repository root");
+        }
+
+        private void Update(int frames)
+        {
+            for (var i = 0; i < frames; i++)
+            {
+                engine.Update();
+                Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
+        public void EveryCueLiteralInTheCodeIsInTheSoundBank()
+        {
+            var call = new Regex(@"(PlayCue|PlayMusic|GetCue)\(\s*""([^""]+)""");
+            var list = new Regex(@"""(music_[a-z0-9_]+|[a-z]+_hit|hit_[a-z]+)""|CueName\s*=\s*""([^""]+)""");
+            var names = Directory.GetFiles(Path.Combine(Root, "001_ZomLib", "src"), "*.cs", SearchOption.AllDirectories)
+                .Select(File.ReadAllText)
+                .SelectMany(text => call.Matches(text).Select(m => m.Groups[2].Value)
+                    .Concat(list.Matches(text).Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)))
+                .Distinct().ToList();
+            Assert.Contains("menu_nav", names);
+            Assert.Contains("music_boss_tense", names);
+            foreach (var name in names)
+                soundBank.GetCue(name).Dispose();
+        }
+
+        [Fact]
+        public void PlaysLikeAudioManager()
+        {
+            engine.GetCategory("Music").SetVolume(0.5f);
+            engine.GetCategory("Default").SetVolume(0.000001f);
+            var listener = new AudioListener();
+
+            var sfx = soundBank.GetCue("explosion");
+            sfx.Apply3D(listener, new AudioEmitter { Position = new Vector3(5, 3, 10) });
+            sfx.Play();
+            var song = soundBank.GetCue("music_title");
+            song.Play();
+            Assert.True(sfx.IsPlaying);
+            Update(15);
+            Assert.True(sfx.IsStopped);
+            Assert.True(song.IsPlaying);
+
+            // A second song takes the single Music slot; StopMusic then ends it.
+            var next = soundBank.GetCue("music_credits");
+            next.Play();
+            Update(2);
+            Assert.True(song.IsStopped);
+            next.Stop(AudioStopOptions.AsAuthored);
+            Update(2);
+            Assert.True(next.IsStopped);
+            Assert.Throws<ArgumentException>(() => soundBank.GetCue("no_such_cue"));
+        }
+    }
+}
