@@ -14,7 +14,10 @@ namespace SpriteSheetRuntime
     {
         private readonly Dictionary<string, Rectangle> rectangles = new Dictionary<string, Rectangle>();
 
-        public Texture2D Texture { get; internal set; }
+        internal Texture2D texture;
+
+        /// <summary>Get-only, so XmlSerializer (which clones the player) passes it by.</summary>
+        public Texture2D Texture { get { return texture; } }
 
         /// <summary>An unknown name throws KeyNotFoundException.</summary>
         public Rectangle SourceRectangle(string name)
@@ -42,7 +45,7 @@ namespace SpriteSheetRuntime
         protected override SpriteSheet Read(ContentReader input, SpriteSheet existingInstance)
         {
             var sheet = existingInstance ?? new SpriteSheet();
-            sheet.Texture = input.ReadObject<Texture2D>();
+            sheet.texture = input.ReadObject<Texture2D>();
             int count = input.ReadInt32();
             for (int i = 0; i < count; i++)
             {
