@@ -104,6 +104,8 @@ namespace ZomGame
             Components.Add( RumbleManager.Instance );
             Components.Add( TrialManager.Instance );
 
+            Tweaker.TweakMan.Instance.Initialize(this, null);
+
             // The base call initializes the components added above.
             base.Initialize();
         }

@@ -189,7 +189,7 @@ namespace GameStateManagement
         /// <param name="filename"></param>
         protected void ReadCreditsFile(string filename)
         {
-            using (StreamReader file = new StreamReader("Content\\data\\misc\\" + filename))
+            using (StreamReader file = new StreamReader(Path.Combine(AppContext.BaseDirectory, "Content", "data", "misc", filename)))
             {
                 string line;
 

@@ -152,8 +152,8 @@ namespace GameStateManagement
             }
             else if (input.IsTweakerMenu(ControllingPlayer))
             {
-                // The tweaker toggle is consumed here and never passed to the scene.
-                return;
+                // The tweaker toggle opens the tweaker and is not passed to the scene.
+                ScreenManager.AddScreen(new TweakerScreen(), ControllingPlayer);
             }else
             {
                 ZomLib.SceneManager.Instance.HandleInput(input, playerIndex);

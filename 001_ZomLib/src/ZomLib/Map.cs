@@ -843,9 +843,9 @@ namespace ZomLib
             Vector2 pos = Vector2.Zero;
 
             // Start the player going down stairs, or from a spawn point
-            var type = wentDownStairs ? Stair.StairType.Down : Stair.StairType.Up;
-            // Arriving by going down stairs looks for a Down stair; otherwise the search is for an
-            // Up stair.
+            var type = wentDownStairs ? Stair.StairType.Up : Stair.StairType.Down;
+            // Arriving by going down stairs starts at the Up stair (where the player came in);
+            // otherwise at the Down stair.
             var cell = this.GetCellWithStairs(type);
 
             if (cell != null)

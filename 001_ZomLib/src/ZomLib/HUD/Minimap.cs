@@ -26,7 +26,7 @@ namespace ZomLib.HUD
         protected static readonly Vector2 DEFAULT_MINIMAP_PANEL_SIZE = new Vector2(180f);
         protected HUDText floorText;
         [TweakBool]
-        static readonly bool DRAW = true;
+        static bool DRAW = true;
         protected static readonly float ZOOM_AMOUNT = 0.05f;
         [TweakFloat(0.0f, 1.0f)]
         protected static float ALPHA = 0.5f;
