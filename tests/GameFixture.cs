@@ -7,8 +7,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GameStateManagement;
+using Microsoft.Xna.Framework;
 using Xunit;
+using ZomLib;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -17,6 +20,8 @@ namespace ZomTests
     public class GameFixture : IDisposable
     {
         public readonly ZomGame.ZomGame Game;
+        /// <summary>The screens active on the first frame that shows the main menu.</summary>
+        public readonly string[] StartScreens;
         public readonly string SaveDir = Path.Combine(Path.GetTempPath(), "zomtests_" + Guid.NewGuid().ToString("N"));
 
         public GameFixture()
@@ -25,13 +30,15 @@ namespace ZomTests
             Environment.SetEnvironmentVariable("ALSOFT_DRIVERS", "null");
             Game = new ZomGame.ZomGame();
             Game.RunOneFrame();
+            FramesUntil(() => Screen<MainMenuScreen>() != null);
+            StartScreens = ScreenManager.Instance.GetScreens().Select(s => s.GetType().Name).ToArray();
         }
 
         public void Frames(int count)
         {
             for (int i = 0; i < count; i++)
             {
-                Game.RunOneFrame();
+                Step(i);
             }
         }
 
@@ -40,9 +47,42 @@ namespace ZomTests
         {
             for (int i = 0; i < maxFrames && !condition(); i++)
             {
-                Game.RunOneFrame();
+                Step(i);
             }
             return condition();
+        }
+
+        // Software rendering is the slow part of a frame here: every eighth frame is drawn.
+        private void Step(int frame)
+        {
+            if (frame % 8 != 0)
+            {
+                Game.SuppressDraw();
+            }
+            Game.RunOneFrame();
+        }
+
+        /// <summary>Back to the main menu alone, as Quit leaves it (it loads the level tables).</summary>
+        public void ToMainMenu()
+        {
+            foreach (GameScreen screen in ScreenManager.Instance.GetScreens())
+            {
+                ScreenManager.Instance.RemoveScreen(screen);
+            }
+            SceneManager.Instance.EndGame();
+            LoadingScreen.Load(ScreenManager.Instance, false, false, PlayerIndex.One, new BackgroundScreen(), new MainMenuScreen(false));
+            Assert.True(FramesUntil(() => Screen<LoadingScreen>() == null && Screen<MainMenuScreen>() != null));
+        }
+
+        /// <summary>From the main menu into a saved floor, as Select Game does it.</summary>
+        public Scene EnterFloor(PlayerSaveData save)
+        {
+            ToMainMenu();
+            Scene old = SceneManager.Instance.CurrentScene;
+            typeof(SceneManager).GetMethod("LoadGame", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(SceneManager.Instance, new object[] { save });
+            LoadingScreen.Load(ScreenManager.Instance, true, false, PlayerIndex.One, new GameplayScreen());
+            Assert.True(FramesUntil(() => SceneManager.Instance.CurrentScene != old && Screen<LoadingScreen>() == null && Screen<GameplayScreen>()?.IsActive == true, 3000));
+            return SceneManager.Instance.CurrentScene;
         }
 
         public T Screen<T>() where T : GameScreen

@@ -6,7 +6,8 @@ namespace ZomLib.Weapons
     public enum WeaponState
     {
         Ready,
-        CanFire,
+        // The weapons set CanFire and the monsters wait for Ready: one state under two names.
+        CanFire = Ready,
         Firing,
         Cooldown,
         Reloading,
