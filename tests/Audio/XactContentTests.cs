@@ -46,9 +46,10 @@ namespace ZomTests.Audio
             Directory.Delete(Path.Combine(AppContext.BaseDirectory, copyDir), true);
         }
 
-        private static string FindRoot()
+        // From this source file, so it holds with an artifacts folder outside the tree too.
+        private static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string source = "")
         {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            var dir = new DirectoryInfo(Path.GetDirectoryName(source));
             while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "003_ZomGame")))
                 dir = dir.Parent;
             return dir?.FullName ?? throw new DirectoryNotFoundException("repository root");
