@@ -40,16 +40,11 @@ namespace ZomTests.Game
         [Fact]
         public void TildeInGameplayOpensTheTweakerWhoseEntriesChangeLiveValues()
         {
-            Assert.True(fixture.FramesUntil(() => ScreenManager.Instance.HudManager?.HudFont24 != null && fixture.Screen<LoadingScreen>() == null));
-            MenuTests.Open(new MainMenuScreen(false)); // loads the level tables
-            var save = new PlayerSaveData
+            fixture.EnterFloor(new PlayerSaveData
             {
                 SaveVersion = "1", CurrentFloor = 1, Seed = 7, SaveFilename = "Tweaky",
                 Player = new Player { Stats = { PlayerChosenName = "Tweaky", PlayerGivenName = "Tweaky", HasCompletedTutorial = true } },
-            };
-            typeof(SceneManager).GetMethod("LoadGame", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(SceneManager.Instance, new object[] { save });
-            LoadingScreen.Load(ScreenManager.Instance, true, false, PlayerIndex.One, new GameplayScreen());
-            Assert.True(fixture.FramesUntil(() => fixture.Screen<LoadingScreen>() == null && fixture.Screen<GameplayScreen>() != null));
+            });
 
             MenuTests.Press(fixture.Screen<GameplayScreen>(), Keys.OemTilde);
             GameScreen tweaker = ScreenManager.Instance.GetScreens().Last();
