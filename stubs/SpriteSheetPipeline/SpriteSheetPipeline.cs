@@ -1,8 +1,9 @@
 /*
  * Stands in for the content-pipeline half of the XNA "sprite sheet" sample. mgcb loads this
  * assembly by /reference:. Input: a .sheet text file, one sprite name a line, optionally followed
- * by a width and a height in pixels (default 32 32); blank lines and lines starting with '#' are
- * skipped. Output: one white placeholder texture holding every sprite as a white rectangle, plus
+ * by a width and a height in pixels (default 32 32) and "clear" for a transparent sprite; blank
+ * lines and lines starting with '#' are skipped. Output: one placeholder texture holding every
+ * sprite as a white (or transparent) rectangle, plus
  * the name -> rectangle table, read at run time by SpriteSheetRuntime.SpriteSheetReader (Stubs).
  */
 using System;
@@ -31,6 +32,7 @@ namespace SpriteSheetPipeline
         {
             var sheet = new SpriteSheetContent();
             var seen = new HashSet<string>();
+            var clear = new List<Rectangle>();
             int x = 0, y = 0, rowHeight = 0, width = 1, height = 1;
             foreach (string raw in File.ReadAllLines(filename))
             {
@@ -50,6 +52,8 @@ namespace SpriteSheetPipeline
                     rowHeight = 0;
                 }
                 sheet.Sprites.Add(new KeyValuePair<string, Rectangle>(name, new Rectangle(x, y, w, h)));
+                if (parts.Length > 3 && parts[3] == "clear")
+                    clear.Add(new Rectangle(x, y, w, h));
                 x += w;
                 rowHeight = Math.Max(rowHeight, h);
                 width = Math.Max(width, x);
@@ -58,6 +62,9 @@ namespace SpriteSheetPipeline
 
             var pixels = new byte[width * height * 4];
             Array.Fill(pixels, (byte)255);
+            foreach (Rectangle r in clear)
+                for (int row = r.Top; row < r.Bottom; row++)
+                    Array.Clear(pixels, (row * width + r.Left) * 4, r.Width * 4);
             var bitmap = new PixelBitmapContent<Color>(width, height);
             bitmap.SetPixelData(pixels);
             sheet.Texture = new Texture2DContent();

@@ -116,7 +116,7 @@ namespace ZomTests.Game
             Assert.Equal("Skip tutorial", screen.Prompt(2));
             screen.Press(2);
 
-            Assert.True(fixture.FramesUntil(() => SceneManager.Instance.CurrentScene?.Player.Stats.PlayerChosenName == "Skipper" && fixture.Screen<GameplayScreen>() != null, 3000));
+            Assert.True(fixture.FramesUntil(() => SceneManager.Instance.CurrentScene?.Player?.Stats.PlayerChosenName == "Skipper" && fixture.Screen<GameplayScreen>() != null, 3000));
             var player = SceneManager.Instance.CurrentScene.Player;
             Assert.True(player.Stats.HasCompletedTutorial);
             Assert.NotNull(player.PrimaryWeapon);

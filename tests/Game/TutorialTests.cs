@@ -50,7 +50,7 @@ namespace ZomTests.Game
                 Assert.True(NewCharacterTests.Await(fixture, screen, prompt));
                 screen.Press(0);
             }
-            Assert.True(fixture.FramesUntil(() => Scene?.Player.Stats.PlayerChosenName == name && Scene.LevelScript != null && fixture.Screen<GameplayScreen>() != null, 3000));
+            Assert.True(fixture.FramesUntil(() => Scene?.Player?.Stats.PlayerChosenName == name && Scene.LevelScript != null && fixture.Screen<GameplayScreen>() != null, 3000));
         }
 
         /// <summary>One player update with the given input, as if the user held those controls this frame.</summary>
