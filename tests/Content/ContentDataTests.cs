@@ -138,6 +138,8 @@ namespace ZomTests.Content
                 Assert.NotNull(loot.CreatePlayerWeapon(name, rand));
             foreach (var m in Monsters)
                 Assert.NotNull(loot.CreateMonsterWeapon(m.WeaponName, rand));
+            // GunWeapon aims within Spread radians: each cone is narrower than a quarter turn.
+            Assert.All(Weapons, w => Assert.InRange(w.SpreadMax, w.SpreadMin, (float)Math.PI / 2));
 
             var tcs = f.Content.Load<List<TreasureClass>>(@"data\table\treasureClasses");
             var ammo = tcs.Single(t => t.Name == "Ammo 3");
