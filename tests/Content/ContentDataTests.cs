@@ -218,6 +218,8 @@ namespace ZomTests.Content
             {
                 var s = f.Content.Load<ParticleSystemSettings>(@"data\particle\" + p);
                 Assert.NotEmpty(s.TextureFilenames);
+                // Drawn in world space, so sizes are metres: a particle fits in a 6 m map cell.
+                Assert.InRange(s.MaxSize, s.MinSize, 6f);
                 Assert.All(s.TextureFilenames, t => Assert.Contains(t, p == "DoctorSettings" ? screen : main));
             }
         }
