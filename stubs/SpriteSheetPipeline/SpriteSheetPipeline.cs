@@ -51,9 +51,10 @@ namespace SpriteSheetPipeline
                     y += rowHeight;
                     rowHeight = 0;
                 }
-                sheet.Sprites.Add(new KeyValuePair<string, Rectangle>(name, new Rectangle(x, y, w, h)));
+                var rect = new Rectangle(x, y, w, h);
+                sheet.Sprites.Add(new KeyValuePair<string, Rectangle>(name, rect));
                 if (parts.Length > 3 && parts[3] == "clear")
-                    clear.Add(new Rectangle(x, y, w, h));
+                    clear.Add(rect);
                 x += w;
                 rowHeight = Math.Max(rowHeight, h);
                 width = Math.Max(width, x);
