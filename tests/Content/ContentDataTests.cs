@@ -120,6 +120,17 @@ namespace ZomTests.Content
                 Assert.True(File.Exists(Path.Combine(f.ContentDir, "data", "map", d.RoomTemplateFileName)), d.RoomTemplateFileName);
                 if (!string.IsNullOrEmpty(d.LevelScriptName))
                     Assert.NotNull(typeof(SceneManager).Assembly.GetType("ZomLib.Level.Scripts." + d.LevelScriptName));
+                if (d.MapLoaderFunctionName != "LoadMap")
+                    continue;
+                // A hand-made map is walled in: no walkable cell touches the outside, so the player
+                // cannot walk off it (a down stair the script removes may sit on the edge).
+                var rows = File.ReadAllLines(Path.Combine(f.ContentDir, "data", "map", d.RoomTemplateFileName));
+                Func<int, int, char> at = (x, y) => y >= 0 && y < rows.Length && x >= 0 && x < rows[y].Length ? rows[y][x] : ' ';
+                for (int y = 0; y < rows.Length; y++)
+                    for (int x = 0; x < rows[y].Length; x++)
+                        if (!"W >".Contains(at(x, y)))
+                            Assert.False(at(x - 1, y) == ' ' || at(x + 1, y) == ' ' || at(x, y - 1) == ' ' || at(x, y + 1) == ' ',
+                                d.RoomTemplateFileName + " opens to the outside at " + x + "," + y);
             }
             Assert.Equal("TutorialLevelScript", levels[0].LevelScriptName);
             Assert.Equal("FinalBossLevelScript", levels[SceneManager.NUM_FLOORS - 2].LevelScriptName);
