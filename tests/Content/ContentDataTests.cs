@@ -117,14 +117,15 @@ namespace ZomTests.Content
                 Assert.True(levels.ContainsKey(floor), "floor " + floor);
                 var d = levels[floor];
                 Assert.NotNull(typeof(ZomLib.Level.MapLoaderUtil).GetMethod(d.MapLoaderFunctionName));
-                Assert.True(File.Exists(Path.Combine(f.ContentDir, "data", "map", d.RoomTemplateFileName)), d.RoomTemplateFileName);
+                var mapFile = Path.Combine(f.ContentDir, "data", "map", d.RoomTemplateFileName);
+                Assert.True(File.Exists(mapFile), d.RoomTemplateFileName);
                 if (!string.IsNullOrEmpty(d.LevelScriptName))
                     Assert.NotNull(typeof(SceneManager).Assembly.GetType("ZomLib.Level.Scripts." + d.LevelScriptName));
                 if (d.MapLoaderFunctionName != "LoadMap")
                     continue;
                 // A hand-made map is walled in: no walkable cell touches the outside, so the player
                 // cannot walk off it (a down stair the script removes may sit on the edge).
-                var rows = File.ReadAllLines(Path.Combine(f.ContentDir, "data", "map", d.RoomTemplateFileName));
+                var rows = File.ReadAllLines(mapFile);
                 Func<int, int, char> at = (x, y) => y >= 0 && y < rows.Length && x >= 0 && x < rows[y].Length ? rows[y][x] : ' ';
                 for (int y = 0; y < rows.Length; y++)
                     for (int x = 0; x < rows[y].Length; x++)
