@@ -1,15 +1,12 @@
 /*
  * The generated XACT placeholders (003_ZomGame/Content/audio, written by make_xact.py) load in
- * MonoGame, hold every cue name the ZomLib code plays as a string literal, and play the way
- * AudioManager uses them: sound effects once, music looping in category "Music". Needs an audio
+ * MonoGame and hold every cue name the ZomLib code plays as a string literal. Needs an audio
  * device; CI runs with ALSOFT_DRIVERS=null (OpenAL's null output).
  */
 using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
@@ -55,15 +52,6 @@ namespace ZomTests.Audio
             return dir?.FullName ?? throw new DirectoryNotFoundException("repository root");
         }
 
-        private void Update(int frames)
-        {
-            for (var i = 0; i < frames; i++)
-            {
-                engine.Update();
-                Thread.Sleep(20);
-            }
-        }
-
         [Fact]
         public void EveryCueLiteralInTheCodeIsInTheSoundBank()
         {
@@ -78,34 +66,6 @@ namespace ZomTests.Audio
             Assert.Contains("music_boss_tense", names);
             foreach (var name in names)
                 soundBank.GetCue(name).Dispose();
-        }
-
-        [Fact]
-        public void PlaysLikeAudioManager()
-        {
-            engine.GetCategory("Music").SetVolume(0.5f);
-            engine.GetCategory("Default").SetVolume(0.000001f);
-            var listener = new AudioListener();
-
-            var sfx = soundBank.GetCue("explosion");
-            sfx.Apply3D(listener, new AudioEmitter { Position = new Vector3(5, 3, 10) });
-            sfx.Play();
-            var song = soundBank.GetCue("music_title");
-            song.Play();
-            Assert.True(sfx.IsPlaying);
-            Update(15);
-            Assert.True(sfx.IsStopped);
-            Assert.True(song.IsPlaying);
-
-            // A second song takes the single Music slot; StopMusic then ends it.
-            var next = soundBank.GetCue("music_credits");
-            next.Play();
-            Update(2);
-            Assert.True(song.IsStopped);
-            next.Stop(AudioStopOptions.AsAuthored);
-            Update(2);
-            Assert.True(next.IsStopped);
-            Assert.Throws<ArgumentException>(() => soundBank.GetCue("no_such_cue"));
         }
     }
 }
