@@ -103,7 +103,7 @@ namespace GameStateManagement
             //grab input
             inputReceiver = new KeybindInputReceiver();
             inputReceiver.BindingReceived += HandleBinding;
-            // From here on, key presses go to this receiver until HandleBinding clears it.
+            // From here on, key presses go to this receiver until HandleBinding or OnCancel clears it.
             InputWindowHook.Instance.InputReceiver = inputReceiver;
         }
 
@@ -139,6 +139,8 @@ namespace GameStateManagement
         {
             if (Cancelled != null)
                 Cancelled(this, new PlayerIndexEventArgs(index));
+
+            InputWindowHook.Instance.InputReceiver = null;
 
             Exit();
         }
