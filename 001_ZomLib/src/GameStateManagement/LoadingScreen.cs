@@ -336,6 +336,7 @@ namespace GameStateManagement
                     Print("backgroundThreadExit.Set()");
                     this.backgroundThreadExit.Set();
                     this.backgroundThread.Join();
+                    this.backgroundThreadExit.Close();
                 }
 
                 // The load may have taken many seconds, so the game's elapsed time is reset to
@@ -382,6 +383,8 @@ namespace GameStateManagement
                 signaled = this.backgroundThreadExit.WaitOne(33);
                 Print(string.Format("signaled = {0}",( (signaled) ? "true" : "false" )));
             }
+
+            workerSpriteBatch.Dispose();
 
             // After the loop in logo mode, the title music starts and IsLogoShowing is cleared for
             // the HUD.
