@@ -72,7 +72,7 @@ namespace GameStateManagement
             // Move to the previous menu entry?
             if (input.IsMenuUp(ControllingPlayer))
             {
-                bool foundSelectableEntry = false;
+                bool foundSelectableEntry = !menuEntries.Any(e => e.Selectable);
                 // Steps back one entry at a time, wrapping from index 0 to the last entry, until a
                 // selectable one is found; from index 0 in a four-entry list whose entry 3 is not
                 // selectable, it goes to 3 and then stops at 2.
@@ -89,7 +89,7 @@ namespace GameStateManagement
             // Move to the next menu entry?
             if (input.IsMenuDown(ControllingPlayer))
             {
-                bool foundSelectableEntry = false;
+                bool foundSelectableEntry = !menuEntries.Any(e => e.Selectable);
                 // The same search forward, wrapping from the last entry back to 0.
                 while (!foundSelectableEntry)
                 {
