@@ -59,8 +59,8 @@ namespace HUD
         public void SetPosition(Vector2 pos)
         {
             // Moves the client area to pos and places the safe area at pos plus the
-            // client-minus-safe offset measured before the move; both sizes are kept.
-            Point difference = new Point(ClientArea.X - SafeArea.X, ClientArea.Y - SafeArea.Y);
+            // safe-minus-client offset measured before the move; both sizes are kept.
+            Point difference = new Point(SafeArea.X - ClientArea.X, SafeArea.Y - ClientArea.Y);
             ClientArea = new Rectangle((int)pos.X, (int)pos.Y, ClientArea.Width, ClientArea.Height);
             SafeArea = new Rectangle((int)pos.X + difference.X, (int)pos.Y + difference.Y, SafeArea.Width, SafeArea.Height);
         }
