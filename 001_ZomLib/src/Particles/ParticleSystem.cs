@@ -184,6 +184,9 @@ namespace Particles {
 					break;
 			}
 
+			// Gravity is a constant pull added once to the particle's acceleration.
+			acceleration += settings.Gravity;
+
 			// The sprite is picked per particle from all listed names, while the draw origin came
 			// from the first one only.
 			int randomTextureElement = ParticleHelpers.Random.Next(0, spriteSheetIndexNames.Count);
@@ -194,9 +197,6 @@ namespace Particles {
 			float dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
 			foreach(Particle particle in particles) {
 				if(particle.active) {
-					// Gravity is added into the stored acceleration every frame, so each second of
-					// life adds one Gravity to the acceleration instead of setting it.
-					particle.Acceleration = particle.Acceleration + (settings.Gravity * dt);
 					particle.Update(dt);
 
 					// A particle is queued as free only on the frame it turns inactive, so it is
