@@ -163,12 +163,16 @@ namespace ZomLib.Audio
             Cue cue = null;
             if (name != null && name.Length > 0)
             {
-                cue = soundBank.GetCue(name);
-                // A new cue is always fetched, but it is played only when restart is set, no song
+                // A new cue is fetched and played only when restart is set, no song
                 // is current, or a different song is current. Otherwise the current song keeps
                 // playing and stays current.
                 if(restart || CurrentSongCue == null || !CurrentSongCue.Name.Equals(name))
+                {
+                    if (CurrentSongCue != null)
+                        CurrentSongCue.Stop(AudioStopOptions.AsAuthored);
+                    cue = soundBank.GetCue(name);
                     cue.Play();
+                }
                 else
                     cue = CurrentSongCue;
             }
