@@ -98,8 +98,8 @@ namespace ZomLib
             Position = TargetPosition;
 
             // Calculate bounds in Pixels
-            BoundsInPixels.X = (int)(Position.X - ScreenDimensions.X * 0.5f);
-            BoundsInPixels.Y = (int)(Position.Y - ScreenDimensions.Y * 0.5f);
+            BoundsInPixels.X = (int)(Position.X * Units.PixelsPerMeter - ScreenDimensions.X * 0.5f);
+            BoundsInPixels.Y = (int)(Position.Y * Units.PixelsPerMeter - ScreenDimensions.Y * 0.5f);
             BoundsInPixels.Width = (int)ScreenDimensions.X;
             BoundsInPixels.Height = (int)ScreenDimensions.Y;
 
@@ -114,8 +114,8 @@ namespace ZomLib
             BoundsInMeters.Height = (int)(BoundsInPixels.Height * Units.MetersPerPixel) + cameraBoundsBuffer * 2;
 
             // Calculate extended bounds (cross screen size) in Pixels
-            ExtendedBoundsInPixels.X = (int)(Position.X - ExtendedScreenDimensions.X * 0.5f);
-            ExtendedBoundsInPixels.Y = (int)(Position.Y - ExtendedScreenDimensions.Y * 0.5f);
+            ExtendedBoundsInPixels.X = (int)(Position.X * Units.PixelsPerMeter - ExtendedScreenDimensions.X * 0.5f);
+            ExtendedBoundsInPixels.Y = (int)(Position.Y * Units.PixelsPerMeter - ExtendedScreenDimensions.Y * 0.5f);
             ExtendedBoundsInPixels.Width = (int)ExtendedScreenDimensions.X;
             ExtendedBoundsInPixels.Height = (int)ExtendedScreenDimensions.Y;
             ExtendedBoundsInMeters.X = (int)(Position.X - ExtendedScreenDimensions.X * Units.MetersPerPixel * 0.5f) - cameraBoundsBuffer;
