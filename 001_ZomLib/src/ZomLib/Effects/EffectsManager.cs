@@ -232,7 +232,7 @@ namespace ZomLib.Effects
         public void AddBloodSplat(Vector2 position, float sourceRadius, Color color)
         {
             var rand = Singleton<SceneManager>.Instance.CurrentScene.Rand;
-            var splatSize = MIN_SPLAT_SIZE + ((float)rand.NextDouble() * MAX_SPLAT_SIZE);
+            var splatSize = MIN_SPLAT_SIZE + ((float)rand.NextDouble() * (MAX_SPLAT_SIZE - MIN_SPLAT_SIZE));
             // Each offset component starts in the range 0 up to half of sourceRadius; with
             // sourceRadius 4 and draws 0.5 and 0.25 the offset is (1, 0.5).
             var splatPos = new Vector2((float)rand.NextDouble(), (float)rand.NextDouble()) * (sourceRadius / 2f);
