@@ -27,6 +27,7 @@ namespace ZomLib.Effects
 
 		public void FadeToColor(Color color, float time)
 		{
+			StopStrobe();
 			startColor = Color.Transparent;
 			targetColor = color;
 			pulseRate = time;
