@@ -53,7 +53,7 @@ using FarseerPhysics.Common.PhysicsLogic;
                     
                     // Falloff is quadratic. For example, at half the radius the ratio is 0.25, so
                     // 100 max damage gives 75. The cast drops fractions.
-                    int damage = (int)MathHelper.Lerp(maxDamage, 0, distanceSquared / (radius * radius));
+                    int damage = (int)MathHelper.Lerp(maxDamage, 0, MathHelper.Min(distanceSquared / (radius * radius), 1f));
                     if (fixture.UserData == weaponOwner)
                     {
                         // Integer division rounds down, so 75 becomes 37.
