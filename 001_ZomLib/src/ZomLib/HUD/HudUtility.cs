@@ -250,7 +250,7 @@ namespace ZomLib.HUD
                     s = "Piercing Shot";
                     break;
                 case ItemAffixTypeEnum.RunWalkPercent:
-                    s = "Player movement speed " + (val > 0 ? " increased by " : " decreased by ") + Math.Abs(val) + "%";
+                    s = "Player movement speed " + (val > 0 ? "increased by " : "decreased by ") + Math.Abs(val) + "%";
                     break;
             }
 
