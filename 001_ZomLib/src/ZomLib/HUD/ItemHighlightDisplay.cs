@@ -103,10 +103,10 @@ namespace ZomLib.HUD
                     itemTag.Size = size * Units.MetersPerPixel;
                     itemTag.Position = itemTag.ItemPickup.Fixture.Body.Position + OFFSET;
 
-                    // Half the size in meters, truncated to whole numbers. Bounds subtracts it
+                    // Half the size in meters. Bounds subtracts it
                     // from Position and scales the result to pixels, while its width and height
                     // come from the padded pixel size.
-                    Point halfDimensions = new Point( (int)(itemTag.Size.X/2.0f), (int)(itemTag.Size.Y/2.0f));
+                    Vector2 halfDimensions = new Vector2( itemTag.Size.X/2.0f, itemTag.Size.Y/2.0f);
                     itemTag.Bounds = new Rectangle( (int)((itemTag.Position.X - halfDimensions.X) * Units.PixelsPerMeter), 
                                                     (int)((itemTag.Position.Y - halfDimensions.Y) * Units.PixelsPerMeter), 
                                                     (int)size.X, (int)size.Y);
