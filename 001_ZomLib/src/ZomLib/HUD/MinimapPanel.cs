@@ -168,15 +168,15 @@ namespace ZomLib.HUD
             alphaFX.View = effect.View;
             alphaFX.Projection = projMatrix;
 
-            //Blend with inverse alpha on final.
+            //Multiply the map by the shroud on final.
             shroudBlendState = new BlendState()
             {
-                ColorSourceBlend = Blend.DestinationAlpha,
-                ColorDestinationBlend = Blend.InverseDestinationAlpha,
+                ColorSourceBlend = Blend.Zero,
+                ColorDestinationBlend = Blend.SourceColor,
                 ColorBlendFunction = BlendFunction.Add,
 
-                AlphaSourceBlend = Blend.DestinationAlpha,
-                AlphaDestinationBlend = Blend.InverseDestinationAlpha
+                AlphaSourceBlend = Blend.Zero,
+                AlphaDestinationBlend = Blend.One
             };
 
             textureOrigin = new Vector2(minimapRT.Width / 2, minimapRT.Height / 2);
@@ -204,6 +204,8 @@ namespace ZomLib.HUD
             Core.Singleton<RenderManager>.Instance.GraphicsDevice.SetRenderTarget(minimapRT);
             Core.Singleton<RenderManager>.Instance.GraphicsDevice.Clear(Color.Black);
 
+            if (minimapSpriteBatch != null)
+                minimapSpriteBatch.Dispose();
             minimapSpriteBatch = new SpriteBatch(Core.Singleton<RenderManager>.Instance.GraphicsDevice);
 
             minimapSpriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, effect);
@@ -356,9 +358,8 @@ namespace ZomLib.HUD
 
             if (DRAW_MINIMAP_SHROUD)
             {
-                // Each result colour is the shroud colour times the existing alpha, plus the
-                // existing colour times one minus that alpha. Wherever the copied map left alpha
-                // at 1, the shroud colour replaces it.
+                // Each result colour is the map colour times the shroud colour, so unexplored
+                // (black) areas are hidden and lit (white) areas show the map.
                 minimapSpriteBatch.Begin(SpriteSortMode.Deferred, shroudBlendState);
                 minimapSpriteBatch.Draw(drawShroudRT, Vector2.Zero, Color.White);
                 minimapSpriteBatch.End();
@@ -379,14 +380,14 @@ namespace ZomLib.HUD
         }
 
         /// <summary>
-        /// World coordinates are scaled to target pixels and then one cell size is added: on a
-        /// 2000-wide map with a 512-wide target and 64-wide cells, x = 1000 gives 1000/2000*512 +
-        /// 64 = 320.
+        /// World coordinates are offset by half a cell and then scaled to target pixels: on a
+        /// 2000-wide map with a 512-wide target and 64-wide cells, x = 1000 gives
+        /// 1032/2000*512 = 264.192.
         /// </summary>
         protected Vector2 WorldPositionToMinimapPosition(Vector2 worldPos)
         {
-            return new Vector2(worldPos.X / map.TotalMapWidth   * minimapRT.Width  + map.CellWidth,
-                               worldPos.Y / map.TotalMapHeight  * minimapRT.Height + map.CellHeight);
+            return new Vector2((worldPos.X + map.CellWidth / 2.0f)  / map.TotalMapWidth   * minimapRT.Width,
+                               (worldPos.Y + map.CellHeight / 2.0f) / map.TotalMapHeight  * minimapRT.Height);
         }
 
         public void Print(String msg)
