@@ -247,9 +247,9 @@ namespace ZomLib.HUD
 			float width = MathHelper.Clamp(stats.MaxHealth * 1.75f, 0, 800);
 			healthBar.SetSize(new Vector2(width, HP_BAR_THICKNESS));
 			// The sizes are recomputed from the inside out: the bar, then its padded box (175 + 8
-			// = 183), then the row (icon box 32 + 183 = 215 wide).
+			// = 183), then the row (icon box 32 + gap 10 + 183 = 225 wide).
 			healthBarContainer.SetSize(healthBar.Size + CONTAINER_PADDING * 2);
-			healthContainer.SetSize(new Vector2(healthIconContainer.Size.X + healthBarContainer.Size.X,
+			healthContainer.SetSize(new Vector2(healthIconContainer.Size.X + PADDING_BETWEEN_ICON_AND_BAR + healthBarContainer.Size.X,
 				Math.Max(healthIconContainer.Size.Y, healthBarContainer.Size.Y)));
 
 			if (SHOW_AMMO == true)
@@ -258,7 +258,7 @@ namespace ZomLib.HUD
 				float ammoWidth = MathHelper.Clamp(stats.GetMaxAmmo(AmmoTypeEnum.Primary) * 1.75f, 1, 800);
 				ammoBar.SetSize(new Vector2(ammoWidth, HP_BAR_THICKNESS));
 				ammoBarContainer.SetSize(ammoBar.Size + CONTAINER_PADDING * 2);
-				ammoContainer.SetSize(new Vector2(ammoIconContainer.Size.X + ammoBarContainer.Size.X,
+				ammoContainer.SetSize(new Vector2(ammoIconContainer.Size.X + PADDING_BETWEEN_ICON_AND_BAR + ammoBarContainer.Size.X,
 					Math.Max(ammoIconContainer.Size.Y, ammoBarContainer.Size.Y)));
 			}
 
