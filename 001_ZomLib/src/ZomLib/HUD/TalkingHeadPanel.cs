@@ -158,6 +158,11 @@ namespace ZomLib.HUD
         /// </summary>
         public void PlayAllTextImmediately()
         {
+            if (textPlaybackTimer != null)
+            {
+                textPlaybackTimer.Stop();
+                textPlaybackTimer = null;
+            }
             speechText.ClearString();
             speechText.Append(fullText);
             Layout();
@@ -176,6 +181,11 @@ namespace ZomLib.HUD
             bool playedAnim = false;
             if (!IsAnimationComplete)
             {
+                if (textPlaybackTimer != null)
+                {
+                    textPlaybackTimer.Stop();
+                    textPlaybackTimer = null;
+                }
                 speechText.ClearString();
                 speechText.Append(fullText);
                 Layout();
