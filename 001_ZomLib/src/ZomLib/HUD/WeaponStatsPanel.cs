@@ -321,8 +321,8 @@ namespace ZomLib.HUD
         }
 
         /// <summary>
-        /// With no weapon only the name is written and the method returns early, so the stat rows
-        /// and affix box keep whatever text they held before.
+        /// With no weapon the name is written, the common stat rows and affix box are emptied, and
+        /// the method returns early.
         /// </summary>
         protected void UpdateStrings()
         {
@@ -330,6 +330,12 @@ namespace ZomLib.HUD
             if (currentWeapon == null)
             {
                 nameText.Append("(No weapon)");
+                damageField.FieldText.ClearString();
+                forceField.FieldText.ClearString();
+                firingSpeedField.FieldText.ClearString();
+                dpsField.FieldText.ClearString();
+                affixEffectsText.ClearString();
+                affixEffectsText.Visible = false;
                 return;
             }
 
