@@ -176,7 +176,7 @@ namespace ZomLib.HUD
         {
             // The cast throws if hudManager is not a ZomHUDManager.
             bool drawingStats = ((ZomHUDManager)hudManager).CompareWeaponsActive;
-            if (!drawingStats)
+            if (DRAW && !drawingStats)
             {
                 base.Draw(gameTime, spriteBatch);
             }
