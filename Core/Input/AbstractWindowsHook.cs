@@ -3,7 +3,8 @@
  * The window here is SDL's (MonoGame DesktopGL passes its SDL_Window* as the handle), so the hook
  * watches SDL's event queue and turns that window's key, text, mouse-button and wheel events into
  * the messages Windows would send: WM_KEYDOWN/WM_KEYUP with the virtual-key code (generic Shift,
- * Control and Alt, bit 24 of LParam marking the right-hand one), WM_CHAR per typed UTF-16 unit
+ * Control and Alt; bit 24 of LParam marks the right-hand Control and Alt, and right Shift carries
+ * its scan code 0x36 in bits 16-23 as on Windows), WM_CHAR per typed UTF-16 unit
  * (plus the control characters Windows makes from Backspace, Tab, Enter and Escape), button
  * down/up messages (the X button number in the high word of WParam) and WM_MOUSEWHEEL (120 per
  * notch in the high word of WParam).
@@ -43,6 +44,7 @@ namespace Core.Input
         private const int WM_MOUSEWHEEL = 0x020A;
         private const int WHEEL_DELTA = 120;
         private const int ExtendedKeyFlag = 1 << 24;
+        private const int RightShiftScanCode = 0x36 << 16;
 
         // Static, so the native side's pointer to it stays valid for the life of the process.
         private static readonly Sdl.EventFilter eventWatch = OnSdlEvent;
@@ -79,7 +81,7 @@ namespace Core.Input
                         Marshal.ReadInt32(sdlEvent, KeyScancodeOffset), out rightHand);
                     if (vk == 0)
                         break;
-                    Send(down ? WM_KEYDOWN : WM_KEYUP, vk, rightHand ? ExtendedKeyFlag : 0);
+                    Send(down ? WM_KEYDOWN : WM_KEYUP, vk, !rightHand ? 0 : vk == 0x10 ? RightShiftScanCode : ExtendedKeyFlag);
                     // Windows' TranslateMessage turns these keys into control characters.
                     if (down && (vk == 0x08 || vk == 0x09 || vk == 0x0D || vk == 0x1B))
                         Send(WM_CHAR, vk, 0);

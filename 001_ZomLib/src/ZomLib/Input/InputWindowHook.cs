@@ -85,8 +85,8 @@ namespace ZomLib.Input
                     if (wParam == VK_MENU)
                     {
                         // When bit 24 of lParam, the extended-key flag, is set, the right-hand key
-                        // is reported; otherwise the left. The same test is used for Control and
-                        // Shift below.
+                        // is reported; otherwise the left. The same test is used for Control
+                        // below.
                         if ((message.LParam.ToInt32() & 1 << 24) != 0)
                             wParam = (int)Keys.RightAlt;
                         else
@@ -101,7 +101,8 @@ namespace ZomLib.Input
                     }
                     if (wParam == VK_SHIFT)
                     {
-                        if ((message.LParam.ToInt32() & 1 << 24) != 0)
+                        // Shift carries no extended flag; the right-hand key has scan code 0x36.
+                        if (((message.LParam.ToInt32() >> 16) & 0xFF) == 0x36)
                             wParam = (int)Keys.RightShift;
                         else
                             wParam = (int)Keys.LeftShift;
@@ -109,7 +110,14 @@ namespace ZomLib.Input
                     InputReceiver.InjectKeyPress((Keys)wParam);
                     break;
                 case 0x0101: // WM_KEYUP
+                case 0x0105: // WM_SYSKEYUP
                     int wParam2 = message.WParam.ToInt32();
+                    if (wParam2 == VK_MENU)
+                        wParam2 = (message.LParam.ToInt32() & 1 << 24) != 0 ? (int)Keys.RightAlt : (int)Keys.LeftAlt;
+                    if (wParam2 == VK_CONTROL)
+                        wParam2 = (message.LParam.ToInt32() & 1 << 24) != 0 ? (int)Keys.RightControl : (int)Keys.LeftControl;
+                    if (wParam2 == VK_SHIFT)
+                        wParam2 = ((message.LParam.ToInt32() >> 16) & 0xFF) == 0x36 ? (int)Keys.RightShift : (int)Keys.LeftShift;
                     InputReceiver.InjectKeyRelease((Keys)wParam2);
                     break;
                 case 0x0102: // WM_CHAR
