@@ -416,7 +416,7 @@ namespace ZomLib.Level
                         cont.BoobyTrapped = boobyTrapped;
                         map.PropList.Add(cont);
 
-                        containerCells = GetCellsByType(map, Cell.CellTypeEnum.Floor);
+                        containerCells.RemoveAt(cellIndex);
                         propsSpawned++;
                     }
                 }
