@@ -48,6 +48,7 @@ namespace ZomTests.Game
             for (int i = 0; i < 3; i++)
             {
                 Assert.True(fixture.FramesUntil(() => !doors[i].IsLocked, 3000));
+                Assert.Equal("Boss Door - Unlocked", doors[i].Name);
                 Assert.True(doors[i + 1].IsLocked);
                 fixture.Frames(5);
                 doors[i].Activate(scene.Player);

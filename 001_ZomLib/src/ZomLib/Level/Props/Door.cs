@@ -3,7 +3,7 @@
  * while closed, with sprite and silhouette textures chosen from orientation and open state.
  * SetState is the single place that changes state: it sets the collision category, projectile
  * solidity, display name and textures, and it raises OnDoorOpen on each opening. BossDoor adds a
- * lock that ignores player activation. Bosses register through ReportBossSpawn, and
+ * lock that ignores player activation, and puts back its own names after SetState. Bosses register through ReportBossSpawn, and
  * HandleBossDeath counts their deaths; once every registered boss with the door's ID has died, the
  * door unlocks, still closed, for the player to open.
  */
@@ -330,6 +330,7 @@ namespace ZomLib.Level.Props {
             this.isLocked = false;
             this.Tint = Color.Green;
             SetState(false);
+            this.Name = CLOSED_NAME;
         }
 
         /// <summary>
@@ -338,8 +339,10 @@ namespace ZomLib.Level.Props {
         /// <param name="player"></param>
         public override void Activate(Player player) {
             // Boss Doors cannot be opened manually when locked - can only be unlocked programmatically from gameplay behavior.
-            if (!this.isLocked)
+            if (!this.isLocked) {
                 base.Activate(player);
+                this.Name = isOpen ? OPEN_NAME : CLOSED_NAME;
+            }
         }
 
         /// <summary>
