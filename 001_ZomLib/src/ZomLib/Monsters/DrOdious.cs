@@ -289,7 +289,7 @@ namespace ZomLib.Monsters
                         X = rand.Next(0,6),
                         Y = rand.Next(0,6)
                     };
-                robotGroup1.Defs.Add(monsterGroup3);
+                robotGroup2.Defs.Add(monsterGroup3);
             }
 
 
