@@ -70,6 +70,7 @@ namespace ZomLib.Monsters {
             WakingUp,
         }
         private State state = State.Following;
+        private bool attackPending;
 
         protected List<MonsterAttributes.MonsterAttribute> attributes;
         protected bool invulnerableToMelee;
@@ -790,9 +791,13 @@ namespace ZomLib.Monsters {
         /// </summary>
         protected void PerformAttack() {
             if (AttackDelay > 0f) {
-                Singleton<SceneManager>.Instance.CurrentScene.Timers.Create(AttackDelay, false, (attack) => {
-                    FireWeapon();
-                });
+                if (!attackPending) {
+                    attackPending = true;
+                    Singleton<SceneManager>.Instance.CurrentScene.Timers.Create(AttackDelay, false, (attack) => {
+                        attackPending = false;
+                        FireWeapon();
+                    });
+                }
             } else {
                 FireWeapon();
             }
