@@ -100,9 +100,9 @@ namespace ZomLib.Monsters
             this.UpdateMotion();
 
             bool targetInRange = this.CheckRange();
-            // Both angles are wrapped before they are compared. The tolerance is 15 degrees, about
-            // 0.26 radians.
-            bool isAimingAtTarget = Math.Abs(Units.WrapAngle(this.desiredRotation) - Units.WrapAngle(this.fixture.Body.Rotation)) < AIMING_AT_PLAYER_TOLERANCE;
+            // The difference between the angles is wrapped before it is compared. The tolerance is
+            // 15 degrees, about 0.26 radians.
+            bool isAimingAtTarget = Math.Abs(MathHelper.WrapAngle(this.desiredRotation - this.fixture.Body.Rotation)) < AIMING_AT_PLAYER_TOLERANCE;
             if (targetInRange)
             {
                 if (isAimingAtTarget)
