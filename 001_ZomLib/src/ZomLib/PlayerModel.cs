@@ -230,7 +230,6 @@ namespace ZomLib {
 				// recoilOffset is the interpolated value times intensity; with intensity 0.5, a
 				// value of 1.0 gives 0.5, which DrawWeapon turns into 30 degrees.
 				recoilOffset = step.Value * intensity;
-				recoilInterpolator = null;
 			});
 		}
 
