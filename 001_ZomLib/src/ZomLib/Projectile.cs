@@ -447,7 +447,7 @@ namespace ZomLib
             if (hitWall || hitShield)
             {
                 // Only die right now if we're not bouncing
-                this.flaggedForDeath = !this.Bouncing;
+                this.flaggedForDeath = this.flaggedForDeath || !this.Bouncing;
                 // Returning true lets the contact resolve physically, which with restitution 1
                 // makes a Bouncing projectile rebound. A non-bouncing projectile is flagged and
                 // removed on the next Update.
