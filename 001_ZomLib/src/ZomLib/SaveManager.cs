@@ -121,7 +121,7 @@ namespace ZomLib
         private void sharedSaveDevice_DeviceSelectorCanceled(object sender, SaveDeviceEventArgs e)
         {
             userCancelledSaveDeviceSelection = true;
-            notifiedUserAboutStorageError = true;
+            notifiedUserAboutStorageCancelled = true;
             ShowStorageDisabled();
         }
 
