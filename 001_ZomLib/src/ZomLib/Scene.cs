@@ -800,6 +800,22 @@ namespace ZomLib
             // cannot load anything again.
             this.sceneContentManager.Unload();
             this.sceneContentManager.Dispose();
+
+            // Graphics resources created directly by the scene are not owned by the content manager.
+            this.blankTexture.Dispose();
+            this.worldSpaceBasicEffect.Dispose();
+            this.screenSpaceBasicEffect.Dispose();
+            this.alphaFX.Dispose();
+            this.shadowCasterProxyRT.Dispose();
+            this.screenShadows.Dispose();
+            foreach (var lightArea in this.lightAreas)
+            {
+                lightArea.RenderTarget.Dispose();
+            }
+            if (this.flashlightLightArea != null)
+            {
+                this.flashlightLightArea.RenderTarget.Dispose();
+            }
         }
 
         #endregion
