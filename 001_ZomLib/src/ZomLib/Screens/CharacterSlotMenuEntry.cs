@@ -71,7 +71,7 @@ namespace ZomLib.Screens
             Vector2 endlessBackgroundSize = detailsFont.MeasureString("Endless\nMode");
 
             // The endless text is split over two lines so it can sit beside the centred name.
-            endlessModeText = new HUDText(detailsFont, nameBackgroundSize);
+            endlessModeText = new HUDText(detailsFont, endlessBackgroundSize);
             endlessModeText.AppendLine("Endless");
             endlessModeText.Append("Mode");
             endlessModeText.Tint = Color.DarkGoldenrod;
@@ -97,7 +97,7 @@ namespace ZomLib.Screens
             charLevelText.TextAlignment = HUDText.TextAlignmentEnum.Center;
 
             Vector2 floorBackgroundSize = detailsFont.MeasureString("Floor: 99");
-            charFloorText = new HUDText(detailsFont, detailsBackgroundSize);
+            charFloorText = new HUDText(detailsFont, floorBackgroundSize);
             charFloorText.Tint = Color.Black;
             charFloorText.TextDropShadowColor = Color.DarkGray;
             charFloorText.TextAlignment = HUDText.TextAlignmentEnum.Center;
@@ -119,7 +119,7 @@ namespace ZomLib.Screens
             // The text is cleared before it is appended, so calling this more than once does not
             // pile up old text.
             charNameText.ClearString();
-            charNameText.Append(PlayerSaveData.SaveFilename);
+            charNameText.Append(PlayerSaveData.Player.Stats.PlayerChosenName);
 
             // If the name is wider than the left container (431.25 at the default size), the text
             // switches to detailsFont and the element is resized to the new measurement; it does
