@@ -137,7 +137,7 @@ namespace ZomLib.Screens
                     // Jumps three entries and clamps at the last one. With 7 entries and index 5,
                     // Min(8, 6) gives 6.
                     currentSelectionIndex = Math.Min(currentSelectionIndex + 3, zomMenuEntries.Count - 1);
-                    RefreshTargetPosition();
+                    OnSelectionChanged(false);
                 }
             }
             else if (scrollArrowUp.Bounds.Contains((int)mousePos.X, (int)mousePos.Y))
@@ -146,7 +146,7 @@ namespace ZomLib.Screens
                 if (input.IsNewLeftMouseClick())
                 {
                     currentSelectionIndex = Math.Max(currentSelectionIndex - 3, 0);
-                    RefreshTargetPosition();
+                    OnSelectionChanged(false);
                 }
             }
         }
@@ -299,6 +299,7 @@ namespace ZomLib.Screens
                 // false.
                 currentSelectionIndex = 0;
                 CreateMenuEntries();
+                RefreshTargetPosition();
             }
             catch(Exception ex)
             {
