@@ -372,7 +372,8 @@ namespace ZomLib.Screens
                     if (clickedMouse && menuInputs.Count > 0)
                     {
                         // HACK assume click is left mouse button 0
-                        menuInputs[0].OnButtonPress(PlayerIndex.One);
+                        if (menuInputs[0] != null)
+                            menuInputs[0].OnButtonPress(PlayerIndex.One);
                         // A left click on the left half steps the entry left, and on the right
                         // half steps it right; a right click always steps left.
                         if(input.IsNewLeftMouseClick())
