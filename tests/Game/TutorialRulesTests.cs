@@ -31,6 +31,11 @@ namespace ZomTests.Game
             }
             Assert.Equal(strength + points, stats.Strength);
             Assert.Equal(0, stats.UnspentPoints);
+
+            // Reloading the tutorial resets a hurt, levelled player to level 1 at full health.
+            stats.Health = 1;
+            stats.ResetStats();
+            Assert.Equal(stats.MaxHealth, stats.Health);
         }
     }
 }

@@ -328,8 +328,8 @@ namespace ZomLib.Stats
 
         public void ResetStats()
         {
-            // Fresh attribute and ammo arrays are created, so ammo starts at 0; health is not set
-            // here and only changes through the max-health adjustment that Update triggers.
+            // Fresh attribute and ammo arrays are created, so ammo starts at 0; health is refilled
+            // to the new maximum once Update has run.
             playerAttributes = new int[NUM_STATS];
 			playerAttributes[0] = DEFAULT_DEX;
 			playerAttributes[1] = DEFAULT_STR;
@@ -344,6 +344,7 @@ namespace ZomLib.Stats
             // This must come after the arrays are created, because the CurrentLevel setter runs
             // Update, which reads the attributes and writes maxAmmo and ammo.
             CurrentLevel = 1;
+            health = maxHealth;
 
             Notify();
         }
