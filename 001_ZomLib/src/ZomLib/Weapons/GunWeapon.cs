@@ -382,7 +382,7 @@ namespace ZomLib.Weapons
             // holding 10, a rate of 1 and 12 in reserve. The gun needs 20, takes 12, the clip
             // becomes 22 and the reserve drops by 12.
             int neededReserveReload = ConvertClipAmmoToPlayerAmmo(GetNeededClipReloadAmount());
-            int actualReserveReload = (reserve >= neededReserveReload) ? neededReserveReload : reserve;
+            int actualReserveReload = (reserve >= neededReserveReload) ? neededReserveReload : ConvertClipAmmoToPlayerAmmo(ConvertPlayerAmmoToClipAmmo(reserve));
             if (infAmmo)
             {
                 actualReserveReload = neededReserveReload;
