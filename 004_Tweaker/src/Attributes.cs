@@ -11,7 +11,7 @@ namespace Tweaker
     /// This attribute is used to mark a public or private float member variable as one that is to be 
     /// tweaked by the player at run-time. It takes minimum and maximum values as arguments.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class TweakFloat : System.Attribute
     {
         private float min, max;
