@@ -39,9 +39,20 @@ namespace Tweaker
 
             foreach (Assembly assembly in assemblies)
             {
-                foreach (Type type in assembly.GetTypes())
+                Type[] types;
+                try
                 {
-                    AddTweakablesFromType(type);
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types;
+                }
+
+                foreach (Type type in types)
+                {
+                    if (type != null)
+                        AddTweakablesFromType(type);
                 }
             }
 
