@@ -60,6 +60,7 @@ namespace ZomTests.Game
             scene.Player.Fixture.Body.Position = scene.Map.GetWorldPositionFromCell(28, 4);
             Assert.True(fixture.FramesUntil(() => script.CurrentScriptState is StateFightDoctor, 600));
             Assert.True(doors[2].IsLocked);
+            Assert.Equal("Boss Door - Locked", doors[2].Name);
 
             // Kill each wave as it comes and hit the doctor whenever he is back.
             Assert.True(fixture.FramesUntil(() =>

@@ -63,8 +63,8 @@ namespace ZomLib.Level.Scripts.EndGame
 
         public override void OnEnter()
         {
-            ((FinalBossLevelScript)this.script).Door3.Lock();
             ((FinalBossLevelScript)this.script).Door3.SetState(false);
+            ((FinalBossLevelScript)this.script).Door3.Lock();
 
             ScreenManager.Instance.HudManager.TalkingHead.PlayMessage("You still have to make it past ME!!!", this.OnTauntComplete);
 
