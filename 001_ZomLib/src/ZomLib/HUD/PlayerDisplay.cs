@@ -354,7 +354,7 @@ namespace ZomLib.HUD
 			// pulse state current.
 			bool compareWeaponsActive = ((ZomHUDManager)hudManager).CompareWeaponsActive;
 
-			if (compareWeaponsActive == false)
+			if (DRAW && compareWeaponsActive == false)
 			{
 				base.Draw(gameTime, spriteBatch);
 			}
