@@ -158,11 +158,7 @@ namespace ZomLib.HUD
         /// </summary>
         public void PlayAllTextImmediately()
         {
-            if (textPlaybackTimer != null)
-            {
-                textPlaybackTimer.Stop();
-                textPlaybackTimer = null;
-            }
+            StopCharacterTimer();
             speechText.ClearString();
             speechText.Append(fullText);
             Layout();
@@ -181,11 +177,7 @@ namespace ZomLib.HUD
             bool playedAnim = false;
             if (!IsAnimationComplete)
             {
-                if (textPlaybackTimer != null)
-                {
-                    textPlaybackTimer.Stop();
-                    textPlaybackTimer = null;
-                }
+                StopCharacterTimer();
                 speechText.ClearString();
                 speechText.Append(fullText);
                 Layout();
@@ -214,13 +206,18 @@ namespace ZomLib.HUD
             IsAnimationComplete = false;
             currentCharIndex = 0;
             this.completeAction = completeAction;
+            StopCharacterTimer();
+            AddCharacterTimer(TIME_PER_CHAR);
+            StartWobble(false);
+        }
+
+        protected void StopCharacterTimer()
+        {
             if (textPlaybackTimer != null)
             {
                 textPlaybackTimer.Stop();
                 textPlaybackTimer = null;
             }
-            AddCharacterTimer(TIME_PER_CHAR);
-            StartWobble(false);
         }
 
         protected void AddCharacterTimer(float delay)
