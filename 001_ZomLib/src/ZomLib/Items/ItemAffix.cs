@@ -57,9 +57,9 @@ namespace ZomLib.Items
 			{
 				mod = new ModData();
 				mod.AffixType = modData.AffixType;
-				// Negative ranges whose MaxVal lies below MinVal are rolled with MaxVal as the lower bound; e.g. MinVal -5 and
-				// MaxVal -10 give Next(-10, -4), a value from -10 to -5. Random.Next throws if the
-				// first bound exceeds the second.
+				// Negative ranges whose MaxVal lies below MinVal are rolled with MaxVal as the lower
+				// bound; e.g. MinVal -5 and MaxVal -10 give Next(-10, -4), a value from -10 to -5.
+				// Random.Next throws if the first bound exceeds the second.
 				if (modData.MinVal < 0 && modData.MaxVal < modData.MinVal)
 				{
 					mod.Val = rand.Next(modData.MaxVal, modData.MinVal + 1);

@@ -3,9 +3,9 @@
  * while closed, with sprite and silhouette textures chosen from orientation and open state.
  * SetState is the single place that changes state: it sets the collision category, projectile
  * solidity, display name and textures, and it raises OnDoorOpen on each opening. BossDoor adds a
- * lock that ignores player activation, and puts back its own names after SetState. Bosses register through ReportBossSpawn, and
- * HandleBossDeath counts their deaths; once every registered boss with the door's ID has died, the
- * door unlocks, still closed, for the player to open.
+ * lock that ignores player activation, and puts back its own names after SetState. Bosses
+ * register through ReportBossSpawn, and HandleBossDeath counts their deaths; once every registered
+ * boss with the door's ID has died, the door unlocks, still closed, for the player to open.
  */
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
