@@ -253,6 +253,28 @@ namespace ZomTests.Game
         }
 
         [Fact]
+        public void APropIsDiscoveredOnlyByItsOwnRayReachingThePlayer()
+        {
+            Scene scene = EnterFloor(2);
+            DoorProp door = Prop<DoorProp>(scene, d => !(d is BossDoor));
+            Stair down = Prop<Stair>(scene, s => s.stairType == Stair.StairType.Down);
+            scene.KnownProps.AddRange(scene.Map.PropList);
+            scene.KnownProps.RemoveAll(p => p == door);
+            Vector2 side = door.Orientation == DoorProp.OrientationEnum.Horizontal ? Vector2.UnitY : Vector2.UnitX;
+            scene.Player.Fixture.Body.Position = door.Fixture.Body.Position + side * 1.5f;
+            Assert.True(fixture.FramesUntil(() => scene.KnownProps.Contains(door), 10));
+
+            // On the down stair its ray starts inside the player and reports nothing, so the door's
+            // earlier hit must not discover it; a step away, in sight, does.
+            scene.KnownProps.RemoveAll(p => p == down);
+            scene.Player.Fixture.Body.Position = down.Fixture.Body.Position + Vector2.UnitX * 0.2f;
+            fixture.Frames(1);
+            Assert.DoesNotContain(down, scene.KnownProps);
+            scene.Player.Fixture.Body.Position = down.Fixture.Body.Position + Vector2.UnitX * 1.5f;
+            Assert.True(fixture.FramesUntil(() => scene.KnownProps.Contains(down), 10));
+        }
+
+        [Fact]
         public void AwakeMonstersInReachAttackAndHurtThePlayer()
         {
             Scene scene = EnterFloor(5, 12345);

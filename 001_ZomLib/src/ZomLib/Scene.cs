@@ -985,7 +985,9 @@ namespace ZomLib
             {
                 // The ray runs from the prop to the player, and the callback keeps the nearest
                 // blocking fixture. The prop counts as discovered only when that nearest hit is a
-                // Player.
+                // Player. Both are cleared first, so a ray that reports nothing discovers nothing.
+                this.seeSomething = false;
+                this.visibleFixture = null;
                 this.world.RayCast(this.losRayCastCallback, missingProp.Fixture.Body.Position, thePlayer.Position);
                 if (this.seeSomething && this.visibleFixture != null)
                 {
@@ -1050,8 +1052,8 @@ namespace ZomLib
 
         protected RayCastCallback losRayCastCallback;
         /// <summary>
-        /// Set by LineOfSightRaycastCallback when a ray hits a blocking fixture, and read after
-        /// each RayCast in UpdateVisibleEntities.
+        /// Cleared before each RayCast in UpdateVisibleEntities, set by LineOfSightRaycastCallback
+        /// when the ray hits a blocking fixture, and read after the cast.
         /// </summary>
         protected bool seeSomething;
         /// <summary>
